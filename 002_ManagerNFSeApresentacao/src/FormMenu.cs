@@ -9,15 +9,14 @@ using System.Linq.Expressions;
 using System.Net;
 using System.Windows.Forms;
 using ManagerNFSe.Apresentacao.Controles;
-using ManagerNFSe.Modelo.Util;
 using ManagerNFSe.Repositorio;
 using System.IO;
 using Ionic.Zip;
 using System.Reflection;
 using System.Deployment.Application;
 using System.Threading;
-using ManagerNFSe.Modelo.Dto.Sistema;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.Sistema;
+using static ManagerNFSe.Modelo.Dto.WebService;
 
 namespace ManagerNFSe.Apresentacao
 {
@@ -234,7 +233,7 @@ namespace ManagerNFSe.Apresentacao
                 lblTipoNumeroRps.Text = string.Format("Número RPS: {0}", Configuracao.ConfigSistema.ModoGeracaoRps);
 
                 Text = string.Format("{0} - {1}", nomeAplicacao, Configuracao.ConfigSistema.NomeEmpresa);
-                if (Configuracao.ConfigSistema.Tipo == TipoSistema.Lote) {
+                if (Configuracao.ConfigSistema.Tipo == TipoSistema.RsNet) {
                     foreach (var configApp in ConfiguracaoMaster.ConfiguracoesEmpresa) {
                         IniciarConfiguracaoEmpresaBackground(configApp);
                     }
@@ -441,10 +440,10 @@ namespace ManagerNFSe.Apresentacao
                         nomeLimpo = ObterNomeArquivo(item);
                         tipo = ObterTipoArquivo(nomeLimpo);
 
-                        if (tipo != TipoDeArquivo.Desconhecido) {
+                        if (tipo != TipoDeArquivo.Invalido) {
                             versaoString = string.Empty;
                             dataString = string.Empty;
-                            if (tipo == TipoDeArquivo.Completo || tipo == TipoDeArquivo.Atualizacao)
+                            if (tipo == TipoDeArquivo.Completo || tipo == TipoDeArquivo.Versao)
                                 versao = ObterVersaoArquivo(nomeLimpo, tipo, out versaoString);
                             else
                                 versao = 0;
@@ -466,7 +465,7 @@ namespace ManagerNFSe.Apresentacao
                                         _arquivo = nomeLimpo;
                                     }
                                     break;
-                                case TipoDeArquivo.Atualizacao:
+                                case TipoDeArquivo.Versao:
                                     if (versao > _versao) {
                                         _versao = versao;
                                         _arquivo = nomeLimpo;
@@ -502,10 +501,10 @@ namespace ManagerNFSe.Apresentacao
             }
             if (itens.Length == 2) { // DLL_20150211
                 if (itens[1].Substring(0, 1).ToUpper() == "V")
-                    return TipoDeArquivo.Atualizacao;
+                    return TipoDeArquivo.Versao;
                 return TipoDeArquivo.Data;
             }
-            return TipoDeArquivo.Desconhecido;
+            return TipoDeArquivo.Invalido;
         }
 
         private string[] SepararNomeArquivo(string nomeLimpo) {
@@ -517,7 +516,7 @@ namespace ManagerNFSe.Apresentacao
             string strVersao = string.Empty;
             var indiceInicioVersao = itens[1].ToUpper().IndexOf('V') + 1; //termina posicao do V
 
-            if (tipoArquivo == TipoDeArquivo.Atualizacao) {
+            if (tipoArquivo == TipoDeArquivo.Versao) {
                 var indiceFimVersao = itens[1].IndexOf(".zip");
                 _versao = itens[1].Substring(indiceInicioVersao, indiceFimVersao - indiceInicioVersao);
                 strVersao += itens[1].Substring(indiceInicioVersao, indiceFimVersao - indiceInicioVersao).Replace(".", "");

@@ -4,7 +4,7 @@ using System.Text;
 using ManagerNFSe.Modelo.Entidades;
 using ManagerNFSe.Repositorio.Ixvinia2003.DataAccess;
 using ManagerNFSe.Modelo.Dto;
-using ManagerNFSe.Modelo.Dto.BancoDados;
+using static ManagerNFSe.Modelo.Dto.BancoDados;
 
 namespace ManagerNFSe.Repositorio
 {
@@ -60,7 +60,7 @@ namespace ManagerNFSe.Repositorio
 
             // SQL Server returns the next value through the procedure's return code; any other
             // provider reads it from a selectable procedure.
-            if (tipoBanco == ProviderBanco.SQLServer)
+            if (tipoBanco == ProviderBanco.SqlServer)
             {
                 strSql.AppendLine("Declare @Seq Int");
                 // The company code is an int and is concatenated into the SQL text rather than

@@ -7,12 +7,12 @@ using ManagerNFSe.Modelo.Dto;
 using System.Data;
 using ManagerNFSe.Modelo.Entidades;
 using System.Security.Cryptography.X509Certificates;
-using ManagerNFSe.Modelo.Dto.Sistema;
-using ManagerNFSe.Modelo.Dto.BancoDados;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.Sistema;
+using static ManagerNFSe.Modelo.Dto.BancoDados;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using ManagerNFSe.Repositorio.Ixvinia2003.DataAccess;
-using ManagerNFSe.Modelo.Dto.Emitente;
-using ManagerNFSe.Modelo.Dto.Impressao;
+using static ManagerNFSe.Modelo.Dto.Emitente;
+using static ManagerNFSe.Modelo.Dto.Impressao;
 
 namespace ManagerNFSe.Repositorio
 {
@@ -88,7 +88,7 @@ namespace ManagerNFSe.Repositorio
             if (valorIss > 0)
             {
                 var tipoPessoa = Convert.ToString(_dataSetNota.Tables[NomeTabTomador].Rows[0]["TipoPessoa"]);
-                if (Configuracao.ConfigSistema.CidadePrestacaoServico == LocalPrestacao.Municipio)
+                if (Configuracao.ConfigSistema.CidadePrestacaoServico == LocalPrestacao.Prestador)
                 {
                     naturezaOperacao = "1";
                 }
@@ -99,7 +99,7 @@ namespace ManagerNFSe.Repositorio
             }
             else
             {
-                if (Configuracao.ConfigSistema.CidadePrestacaoServico == LocalPrestacao.Municipio)
+                if (Configuracao.ConfigSistema.CidadePrestacaoServico == LocalPrestacao.Prestador)
                 {
                     naturezaOperacao = "1";
                 }
@@ -550,7 +550,7 @@ namespace ManagerNFSe.Repositorio
         {
             switch (Configuracao.ConfigSistema.ModoGeracaoRps)
             {
-                case TipoGeracaoRps.SequenciaNota:
+                case TipoGeracaoRps.NumDocumento:
                     _notaDto.NumeroRpsGerado = rowNota["NumDocumento"] != DBNull.Value ? Convert.ToInt32(rowNota["NumDocumento"]) : 0;
                     break;
 

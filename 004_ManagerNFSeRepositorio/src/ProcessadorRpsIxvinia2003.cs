@@ -8,9 +8,9 @@ using System.Xml;
 using System.Xml.Linq;
 using ManagerNFSe.Modelo;
 using ManagerNFSe.Modelo.Dto;
-using ManagerNFSe.Modelo.Dto.BancoDados;
-using ManagerNFSe.Modelo.Dto.Emitente;
-using ManagerNFSe.Modelo.Dto.Sistema;
+using static ManagerNFSe.Modelo.Dto.BancoDados;
+using static ManagerNFSe.Modelo.Dto.Emitente;
+using static ManagerNFSe.Modelo.Dto.Sistema;
 using ManagerNFSe.Modelo.Entidades;
 using ManagerNFSe.Repositorio.Engine;
 using ManagerNFSe.Repositorio.Ixvinia2003.DataAccess;
@@ -428,7 +428,7 @@ namespace ManagerNFSe.Repositorio
             // The official invoice number is written back through the procedure only when this
             // application manages the RPS numbering, and this happens before the status update, so
             // a failing procedure leaves StatusNFe unchanged.
-            if (ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.Gerenciador)
+            if (ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.SequenciaRps)
                 AtualizarNumeroNotaFiscal(notaXml);
 
             // Returns false when no NotasFiscais row matched the key.
@@ -614,6 +614,19 @@ namespace ManagerNFSe.Repositorio
         }
 
         /// <summary>
+        /// A batch that arrives as XML is signed and saved as the file-integrated processor does.
+        /// </summary>
+        public void SalvarLoteXmlParaEnvio(string xmlLote)
+        {
+            new ProcessadorRpsRsnet { ConfigAplicacao = ConfigAplicacao }.SalvarLoteXmlParaEnvio(xmlLote);
+        }
+
+        public void DeletarArquivosRetornos(string nota)
+        {
+            new ProcessadorRpsRsnet { ConfigAplicacao = ConfigAplicacao }.DeletarArquivosRetornos(nota);
+        }
+
+        /// <summary>
         /// Saves the signed batch to the send directory. The file is named by batch number only
         /// when several notes are allowed and present, otherwise by the note number, e.g. a single
         /// note 57 gives "57_ENV.Xml".
@@ -702,7 +715,7 @@ namespace ManagerNFSe.Repositorio
         {
             // In Gerenciador mode the RPS sequence comes from the Sequencias table, so document
             // order is not checked.
-            if (ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.Gerenciador)
+            if (ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.SequenciaRps)
                 return true;
 
             SequenciaNotas = new List<string>();
@@ -721,7 +734,7 @@ namespace ManagerNFSe.Repositorio
             // always by NumDocumento.
             var sqlExcute = string.Format(
                 sql,
-                ConfigAplicacao.ConfigSistema.ModoGeracaoRps == ManagerNFSe.Modelo.Dto.Sistema.TipoGeracaoRps.Gerenciador ? "SequenciaLoteNFe" : "NumDocumento");
+                ConfigAplicacao.ConfigSistema.ModoGeracaoRps == ManagerNFSe.Modelo.Dto.Sistema.TipoGeracaoRps.SequenciaRps ? "SequenciaLoteNFe" : "NumDocumento");
 
             var parameter = new Dictionary<string, object>
             {
@@ -736,7 +749,7 @@ namespace ManagerNFSe.Repositorio
                 var numeroDocumento = Convert.ToInt32(dtNotaPendentes.Rows[0]["NumDocumento"]);
                 var numeroSequenciaLote = Convert.ToInt32(dtNotaPendentes.Rows[0]["SequenciaLoteNFe"]);
 
-                if (ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.Gerenciador)
+                if (ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.SequenciaRps)
                 {
                     // Both conditions of this test cannot hold at once, so it never returns true;
                     // the decision comes from the loop and the count check below.
@@ -848,7 +861,7 @@ namespace ManagerNFSe.Repositorio
 
             // SQL Server calls ProximaSequencia as a procedure with a return value; Firebird
             // selects from it as a selectable procedure.
-            if (ConfigAplicacao.ConfigBancoDados.TipoBanco == ProviderBanco.SqlServerExpress)
+            if (ConfigAplicacao.ConfigBancoDados.TipoBanco == ProviderBanco.SqlServer)
             {
                 sql.AppendLine("Declare @Seq Int");
                 sql.AppendLine(string.Format("Exec @Seq = ProximaSequencia '{0}', " + this.ConfigAplicacao.ConfigSistema.Empresa + ", 0", this.tabelaSequenciaRps));
@@ -946,7 +959,7 @@ namespace ManagerNFSe.Repositorio
 
             // When the manager generates RPS numbers the range applies to SequenciaLoteNFe,
             // otherwise to the document number.
-            if (this.ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.Gerenciador)
+            if (this.ConfigAplicacao.ConfigSistema.ModoGeracaoRps == TipoGeracaoRps.SequenciaRps)
                 sqlSelect.AppendLine(@"and NF.SequenciaLoteNFe between @p4 and @p5");
             else
                 sqlSelect.AppendLine(@"and NF.NumDocumento between @p4 and @p5");
@@ -1013,10 +1026,10 @@ namespace ManagerNFSe.Repositorio
             // sequence.
             switch (ConfigAplicacao.ConfigSistema.ModoGeracaoRps)
             {
-                case TipoGeracaoRps.Ecf:
+                case TipoGeracaoRps.CodControle:
                     sql.AppendLine("  and NF.CodControle = " + numeroNota);
                     break;
-                case TipoGeracaoRps.Ixvinia:
+                case TipoGeracaoRps.NumDocumento:
                     sql.AppendLine("  and NF.NumDocumento = " + numeroNota);
                     break;
                 default:

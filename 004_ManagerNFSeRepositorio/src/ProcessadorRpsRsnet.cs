@@ -6,17 +6,13 @@ using System.Xml;
 using System.Xml.Linq;
 using ManagerNFSe.Modelo;
 using ManagerNFSe.Modelo.Dto;
-using ManagerNFSe.Modelo.Dto.BancoDados;
+using static ManagerNFSe.Modelo.Dto.BancoDados;
 using ManagerNFSe.Modelo.Entidades;
-using ManagerNFSe.Repositorio.Banco;
 using ManagerNFSe.Repositorio.Engine;
 using ManagerNFSe.Repositorio.Ixvinia2003;
 using ManagerNFSe.Repositorio.Ixvinia2003.DataAccess;
 using ManagerNFSe.Repositorio.SchemasV300;
-using ManagerNFSe.Repositorio.SchemasV300.Enumeradores;
-using ManagerNFSe.Repositorio.SchemasV300.Tipos;
 using ManagerNFSe.Sefaz;
-using ManagerNFSe.Sefaz.Web;
 
 namespace ManagerNFSe.Repositorio
 {
@@ -112,6 +108,16 @@ namespace ManagerNFSe.Repositorio
             var xdoc = XDocument.Parse(xmlAssinado, LoadOptions.PreserveWhitespace);
 
             xdoc.Save(nomeArquivo, SaveOptions.DisableFormatting);
+        }
+
+        public string ValidarLote(LoteRPS lote)
+        {
+            return ValidarLoteXml(lote.XML);
+        }
+
+        public void SalvarLoteParaEnvio(LoteRPS lote)
+        {
+            SalvarLoteXmlParaEnvio(lote.XML);
         }
 
         #endregion
@@ -220,5 +226,56 @@ namespace ManagerNFSe.Repositorio
         {
             return string.Empty;
         }
+
+        #region Sem banco de dados: os lotes chegam como arquivos
+
+        public string Xml { get; set; }
+
+        public LoteRPS ObtemLoteRPS()
+        {
+            return null;
+        }
+
+        public LoteRPS ObtemLoteRpsSite()
+        {
+            return null;
+        }
+
+        public IList<NotaPesquisaDto> ObterListaNotasPendentes()
+        {
+            return new List<NotaPesquisaDto>();
+        }
+
+        public IList<NotaPesquisaDto> ObterListaNotasPendentes(DateTime dataInicial, DateTime dataFinal, int numeroNotaInicial, int numeroNotaFinal)
+        {
+            return new List<NotaPesquisaDto>();
+        }
+
+        public IList<NotaPesquisaDto> ObterListaNotasEnviadas(DateTime dataInicial, DateTime dataFinal, int numeroNotaInicial, int numeroNotaFinal)
+        {
+            return new List<NotaPesquisaDto>();
+        }
+
+        public IList<NotaPesquisaDto> ObterListaAReimprimir(DateTime dataInicial, DateTime dataFinal, int controleInicial, int controleFinal, int notaInicial, int notaFinal, string entidadeInicial, string entidadeFinal)
+        {
+            return new List<NotaPesquisaDto>();
+        }
+
+        public bool VerificarVersaoBancoDados()
+        {
+            return false;
+        }
+
+        public bool VerificarSequenciaNotaEnviada(NotaPesquisaDto nota)
+        {
+            return false;
+        }
+
+        public string ObterCodigoTributacaoMunicipio(string codServico, string codigoServico)
+        {
+            return string.Empty;
+        }
+
+        #endregion
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using ManagerNFSe.Modelo.Dto;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace ManagerNFSe.Repositorio
 {

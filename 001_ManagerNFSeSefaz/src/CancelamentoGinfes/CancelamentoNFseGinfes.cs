@@ -3,7 +3,7 @@ using System.Text;
 using System.Xml.Linq;
 using System.Xml.Schema;
 using ManagerNFSe.Modelo;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using ManagerNFSe.Sefaz.Ginfes.WebService;
 
 namespace ManagerNFSe.Sefaz.CancelamentoGinfes
@@ -46,7 +46,7 @@ namespace ManagerNFSe.Sefaz.CancelamentoGinfes
         {
             try
             {
-                if (TipoOperacao == TipoOperacao.HOMOLOGACAO)
+                if (TipoOperacao == TipoOperacao.Homologacao)
                 {
                     using (var objNfse = new ServiceGinfesImplService())
                     {

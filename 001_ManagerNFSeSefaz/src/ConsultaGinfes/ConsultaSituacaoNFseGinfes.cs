@@ -2,7 +2,7 @@ using System;
 using System.Xml.Linq;
 using ManagerNFSe.Modelo;
 using ManagerNFSe.Modelo.Dto;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using ProdWS = ManagerNFSe.Sefaz.Ginfes.Prod.WebService;
 using WS = ManagerNFSe.Sefaz.Ginfes.WebService;
 

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using ManagerNFSe.Modelo;
 using System.Security.Cryptography.X509Certificates;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using System.Xml.Linq;
 using System.Security;
 

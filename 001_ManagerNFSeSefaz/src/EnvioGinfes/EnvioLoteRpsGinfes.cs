@@ -1,7 +1,7 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
 using ManagerNFSe.Modelo;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using System.Xml.Linq;
 
 namespace ManagerNFSe.Sefaz.EnvioGinfes

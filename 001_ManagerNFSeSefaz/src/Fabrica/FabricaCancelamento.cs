@@ -1,4 +1,4 @@
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ManagerNFSe.Sefaz.Fabrica
@@ -11,7 +11,7 @@ namespace ManagerNFSe.Sefaz.Fabrica
     {
         public static ICancelamentoNFse NovoCancelamentoNFse (
                 TipoOperacao tipoOperacao,                
-                TipoWebService tipoWebService,
+                Modelo.Dto.WebService.TipoWebService tipoWebService,
                 string cnpj,
                 string inscricaoMunicipal,
                 X509Certificate2 certificado,

@@ -1,5 +1,5 @@
 using ManagerNFSe.Modelo;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ManagerNFSe.Sefaz.Fabrica
@@ -12,7 +12,7 @@ namespace ManagerNFSe.Sefaz.Fabrica
     {
         public static IConsultaLoteRps NovaConsultaLoteRps(
                 TipoOperacao tipoOperacao,                
-                TipoWebService tipoWebService,
+                Modelo.Dto.WebService.TipoWebService tipoWebService,
                 string cnpjPrestador,
                 string inscricaoMunicipalPrestador,
                 string numeroProtocolo,
@@ -38,7 +38,7 @@ namespace ManagerNFSe.Sefaz.Fabrica
 
         public static IConsultaStatusLoteRps NovaConsultaStatusLoteRps(
                 TipoOperacao tipoOperacao,                
-                TipoWebService tipoWebService,
+                Modelo.Dto.WebService.TipoWebService tipoWebService,
                 string cnpjPrestador,
                 string inscricaoMunicipalPrestador,
                 string numeroProtocolo,
@@ -66,7 +66,7 @@ namespace ManagerNFSe.Sefaz.Fabrica
         /// </summary>
         public static IConsultarNFseRps NovaConsultaNFseRps(
                 TipoOperacao tipoOperacao,                
-                TipoWebService tipoWebService,
+                Modelo.Dto.WebService.TipoWebService tipoWebService,
                 string cnpj,
                 string inscricaoMunicipal,
                 int numeroRps,
@@ -95,7 +95,7 @@ namespace ManagerNFSe.Sefaz.Fabrica
 
         public static IConsultaSituacaoNFse NovaConsultaSituacaoNFse(
                 TipoOperacao tipoOperacao,                
-                TipoWebService tipoWebService,
+                Modelo.Dto.WebService.TipoWebService tipoWebService,
                 string cnpj,
                 string inscricaoMunicipal,
                 string numeroRps,
@@ -121,7 +121,7 @@ namespace ManagerNFSe.Sefaz.Fabrica
 
         public static IConsultaNFse NovaConsultaNFse(
                 TipoOperacao tipoOperacao,                
-                TipoWebService tipoWebService,
+                Modelo.Dto.WebService.TipoWebService tipoWebService,
                 string cnpjPrestador,
                 string inscricaoMunicipalPrestador,
                 string urlWebService,

@@ -1,5 +1,5 @@
 using ManagerNFSe.Modelo;
-using ManagerNFSe.Modelo.Dto.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ManagerNFSe.Sefaz.Fabrica
@@ -11,7 +11,7 @@ namespace ManagerNFSe.Sefaz.Fabrica
     {
         public static IEnvioLoteRps NovoEnvioLoteRps(
                 TipoOperacao tipoOperacao,                
-                TipoWebService tipoWebService,
+                Modelo.Dto.WebService.TipoWebService tipoWebService,
                 string urlWebService,
                 X509Certificate2 certificado,
                 Modelo.Dto.Proxy ConfigProxy)

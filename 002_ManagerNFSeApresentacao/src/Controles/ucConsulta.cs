@@ -333,7 +333,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                                 resultado = this._engineMonitor.ConsultarSituacaoLote(this._configuracao.Emitente.CnpjPrestador, this._configuracao.Emitente.InscricaoMunicipal, dto);
                                 // Checked after the query, so the status as it stands after
                                 // ConsultarSituacaoLote decides whether receiving is enabled.
-                                if (dto.Status == StatusNota.ProcessadasSemErro || dto.Status == StatusNota.ProcessadasComErro)
+                                if (dto.Status == StatusNota.EnviadaProcessamento || dto.Status == StatusNota.ProcessadaComErro)
                                 {
                                     this.btnConsultarLote.Enabled = true;
                                 }
@@ -454,7 +454,7 @@ namespace ManagerNFSe.Apresentacao.Controles
             var dto = (EstruturaArquivoDto)this.gvNotas.GetRow(this.gvNotas.FocusedRowHandle);
             if (dto != null)
             {
-                this.btnConsultarLote.Enabled = dto.Status == StatusNota.ProcessadasSemErro || dto.Status == StatusNota.ProcessadasComErro;
+                this.btnConsultarLote.Enabled = dto.Status == StatusNota.EnviadaProcessamento || dto.Status == StatusNota.ProcessadaComErro;
             }
         }
 

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using ManagerNFSe.Modelo.Dto;
-using ManagerNFSe.Modelo.Dto.Sistema;
+using static ManagerNFSe.Modelo.Dto.Sistema;
 using ManagerNFSe.Repositorio;
 using ManagerNFSe.Repositorio.Engine;
 
@@ -200,7 +200,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                 // mode: control code, generated RPS number, or note number. This lets the sequence
                 // check see them in the order they must be sent.
                 foreach (var notaDto in
-                    listaNotasSelecionadas.OrderBy(x => tipoGeracao == TipoGeracaoRps.SequenciaArquivoControle
+                    listaNotasSelecionadas.OrderBy(x => tipoGeracao == TipoGeracaoRps.CodControle
                         ? x.CodControle
                         : tipoGeracao == TipoGeracaoRps.SequenciaRps
                             ? x.NumeroRpsGerado
@@ -705,7 +705,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                     popupCarregando.ClosePopup();
                     BringToFrontPrincipal();
 
-                    if (arquivo.Status != StatusNota.Autorizado)
+                    if (arquivo.Status != StatusNota.Autorizada)
                     {
                         MessageBox.Show(this, arquivo.Mensagem, "Informação",
                             MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -767,7 +767,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                     popupCarregando.ClosePopup();
                     BringToFrontPrincipal();
 
-                    if (arquivo.Status != StatusNota.Autorizado)
+                    if (arquivo.Status != StatusNota.Autorizada)
                     {
                         MessageBox.Show(this, arquivo.Mensagem, "Informação",
                             MessageBoxButtons.OK, MessageBoxIcon.Information);

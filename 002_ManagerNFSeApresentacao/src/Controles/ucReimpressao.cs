@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using DevExpress.Utils;
 using ManagerNFSe.Modelo.Dto;
 using ManagerNFSe.Repositorio;
-using ManagerNFSe.Modelo.Dto.Sistema;
+using static ManagerNFSe.Modelo.Dto.Sistema;
 
 namespace ManagerNFSe.Apresentacao.Controles
 {
@@ -205,19 +205,19 @@ namespace ManagerNFSe.Apresentacao.Controles
                 // example, invoice 123 gives "123_<ChaveAcesso>.xml" in both folders.
                 switch (config.ConfigSistema.ModoGeracaoRps)
                 {
-                    case TipoGeracaoRps.NumeroRps:
+                    case TipoGeracaoRps.SequenciaRps:
                     {
                         origem = string.Format("{0}\\{1}_{2}.xml", config.DiretoriosAplicacao.DirBackup, nota.NumeroRpsGerado, nota.ChaveAcesso);
                         destino = string.Format("{0}\\{1}_{2}.xml", config.DiretoriosAplicacao.DirImpressao, nota.NumeroRpsGerado, nota.ChaveAcesso);
                         break;
                     }
-                    case TipoGeracaoRps.NumeroNota:
+                    case TipoGeracaoRps.NumDocumento:
                     {
                         origem = string.Format("{0}\\{1}_{2}.xml", config.DiretoriosAplicacao.DirBackup, nota.NumeroNota, nota.ChaveAcesso);
                         destino = string.Format("{0}\\{1}_{2}.xml", config.DiretoriosAplicacao.DirImpressao, nota.NumeroNota, nota.ChaveAcesso);
                         break;
                     }
-                    case TipoGeracaoRps.NumeroControle:
+                    case TipoGeracaoRps.CodControle:
                     {
                         origem = string.Format("{0}\\{1}_{2}.xml", config.DiretoriosAplicacao.DirBackup, nota.CodControle, nota.ChaveAcesso);
                         destino = string.Format("{0}\\{1}_{2}.xml", config.DiretoriosAplicacao.DirImpressao, nota.CodControle, nota.ChaveAcesso);

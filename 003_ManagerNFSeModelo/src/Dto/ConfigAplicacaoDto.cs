@@ -42,7 +42,7 @@ namespace ManagerNFSe.Modelo.Dto
             {
                 if (certificado == null)
                 {
-                    Certificado certificado = new Certificado();
+                    CertificadoDigital certificado = new CertificadoDigital();
 
                     if (NomeCertificado == null)
                     {

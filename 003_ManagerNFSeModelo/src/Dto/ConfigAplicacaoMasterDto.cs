@@ -46,6 +46,8 @@ namespace ManagerNFSe.Modelo.Dto
         {
             foreach (var configuracao in ConfiguracoesEmpresa)
             {
+                configuracao.ConfigImpressao.ConfigEmail.Criptografar();
+
                 if (!configuracao.ConfigBancoDados.Criptografado && configuracao.ConfigSistema.Tipo != Sistema.TipoSistema.RsNet)
                 {
                     configuracao.ConfigBancoDados.Criptografar();

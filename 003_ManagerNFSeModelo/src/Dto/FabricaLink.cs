@@ -1,5 +1,5 @@
 using System;
-using ManagerNFSe.Modelo.WebService;
+using static ManagerNFSe.Modelo.Dto.WebService;
 
 namespace ManagerNFSe.Modelo.Dto
 {

@@ -6,9 +6,8 @@ namespace ManagerNFSe.Repositorio.Engine
     using System.Xml.Linq;
     using Modelo;
     using Modelo.Dto;
-    using Modelo.Dto.Sistema;
+    using static Modelo.Dto.Sistema;
     using Modelo.Entidades;
-    using Modelo.Util;
     using Ixvinia2003;
     using Sefaz.Fabrica;
 
@@ -87,7 +86,7 @@ namespace ManagerNFSe.Repositorio.Engine
 
                 // ErroProcessamento maps to ProcessadaComErro, ProcessadoComErro maps to Erro, and
                 // every other situation maps to Processando.
-                lote.Status = (retorno.Situacao == Sefaz.RetornoConsultarStatusLoteDto.SituacaoLote.ErroProcessamento) ? StatusNota.ProcessadaComErro : (retorno.Situacao == Sefaz.RetornoConsultarStatusLoteDto.SituacaoLote.ProcessadoComErro) ? StatusNota.Erro : StatusNota.Processando;
+                lote.Status = (retorno.Situacao == Sefaz.RetornoConsultarStatusLoteDto.SituacaoLote.ProcessadoComErro) ? StatusNota.ProcessadaComErro : (retorno.Situacao == Sefaz.RetornoConsultarStatusLoteDto.SituacaoLote.ProcessadoComErro) ? StatusNota.Erro : StatusNota.EnviadaProcessamento;
                 return retorno.MensagemRetorno;
             }
             catch (Exception ex)
@@ -141,7 +140,7 @@ namespace ManagerNFSe.Repositorio.Engine
                     arquivoDto.Status = StatusNota.ProcessadaComErro;
                     // On error the Cliente system writes to the return folder; any other system
                     // writes to the validation error folder.
-                    UtilGeradorArquivo.SalvarArquivo(Configuracao.ConfigSistema.Tipo == TipoSistema.Cliente ? Configuracao.DiretoriosAplicacao.DirRetorno : Configuracao.DiretoriosAplicacao.DirValidacaoErro, arquivoDto);
+                    UtilGeradorArquivo.SalvarArquivo(Configuracao.ConfigSistema.Tipo == TipoSistema.RsNet ? Configuracao.DiretoriosAplicacao.DirRetorno : Configuracao.DiretoriosAplicacao.DirValidacaoErro, arquivoDto);
                 }
                 else
                 {
@@ -171,7 +170,7 @@ namespace ManagerNFSe.Repositorio.Engine
                         // types.
                         SalvarNotaImpressao(arquivoDto);
 
-                        if (Configuracao.ConfigSistema.Tipo == TipoSistema.Cliente)
+                        if (Configuracao.ConfigSistema.Tipo == TipoSistema.RsNet)
                         {
                             UtilGeradorArquivo.SalvarArquivoTratamento(Configuracao.DiretoriosAplicacao.DirRetorno,
                                                                        arquivoDto);
@@ -182,7 +181,7 @@ namespace ManagerNFSe.Repositorio.Engine
                                                                        arquivoDto);
                         }
 
-                        if (Configuracao.ConfigSistema.Tipo == TipoSistema.Cliente)
+                        if (Configuracao.ConfigSistema.Tipo == TipoSistema.RsNet)
                         {
                             if (Configuracao.ConfigImpressao.EnviarEmail)
                             {
@@ -399,7 +398,7 @@ namespace ManagerNFSe.Repositorio.Engine
 
                 // The reply is named after the number in the request file name, not after the RPS
                 // number inside the file.
-                string nomeArquivo = Modelo.Util.UtilGeradorArquivo.ObterNumeroNotaNomeArquivo(arquivo.Name);
+                string nomeArquivo = UtilGeradorArquivo.ObterNumeroNotaNomeArquivo(arquivo.Name);
                 string numeroNota = xmlIxvinia50.Root.Element("NumeroRps").Value;
                 string serie = xmlIxvinia50.Root.Element("SerieRps").Value;
 

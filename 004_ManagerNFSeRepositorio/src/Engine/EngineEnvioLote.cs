@@ -7,7 +7,6 @@ namespace ManagerNFSe.Repositorio.Engine
     using Modelo;
     using Modelo.Dto;
     using Modelo.Entidades;
-    using Modelo.Util;
     using Ixvinia2003;
     using Sefaz;
     using Sefaz.Fabrica;
@@ -241,7 +240,7 @@ namespace ManagerNFSe.Repositorio.Engine
                     NumeroProtocolo = retornoEnvioLoteRps.Protocolo,
                     Mensagem = retornoEnvioLoteRps.MensagemRetorno,
                     XmlRetorno = retornoEnvioLoteRps.XmlRetorno,
-                    Status = (retornoEnvioLoteRps.Erro) ? StatusNota.Erro : StatusNota.Processando
+                    Status = (retornoEnvioLoteRps.Erro) ? StatusNota.Erro : StatusNota.EnviadaProcessamento
                 };
                 UtilGeradorArquivo.SalvarArquivo(dir, notaDto);
             }
@@ -262,7 +261,7 @@ namespace ManagerNFSe.Repositorio.Engine
 
             // The Cliente system keeps a backup and writes to the return folder; any other system
             // writes to the handling folder and prepares the note for printing.
-            if (Configuracao.ConfigSistema.Tipo == Modelo.Dto.Sistema.TipoSistema.Cliente)
+            if (Configuracao.ConfigSistema.Tipo == Modelo.Dto.Sistema.TipoSistema.RsNet)
             {
                 //Salvar backup do arquivo local a serem excluídos depois
                 SalvarBackupNota(arquivoNota);
@@ -277,7 +276,7 @@ namespace ManagerNFSe.Repositorio.Engine
             }
 
             // Email goes out only on a Cliente system, and only when email sending is enabled.
-            if (Configuracao.ConfigSistema.Tipo == Modelo.Dto.Sistema.TipoSistema.Cliente && Configuracao.ConfigImpressao.EnviarEmail)
+            if (Configuracao.ConfigSistema.Tipo == Modelo.Dto.Sistema.TipoSistema.RsNet && Configuracao.ConfigImpressao.EnviarEmail)
             {
                 EnvioEmail.EnviarEmail(Configuracao.ConfigImpressao.ConfigEmail, arquivoNota, Configuracao.ConfigSistema.NomeEmpresa, null);
             }
@@ -293,10 +292,10 @@ namespace ManagerNFSe.Repositorio.Engine
                 // mode a generated RPS number of 0 falls back to the note number.
                 switch (Configuracao.ConfigSistema.ModoGeracaoRps)
                 {
-                    case Modelo.Dto.Sistema.TipoGeracaoRps.CodigoControle:
+                    case Modelo.Dto.Sistema.TipoGeracaoRps.NumDocumento:
                         numero = nota.NumeroNota;
                         break;
-                    case Modelo.Dto.Sistema.TipoGeracaoRps.CodigoControleNumeroRps:
+                    case Modelo.Dto.Sistema.TipoGeracaoRps.CodControle:
                         numero = nota.CodControle;
                         break;
                     default:

@@ -1,12 +1,9 @@
 namespace ManagerNFSe.Repositorio.Engine
 {
-    using Banco;
-    using Banco.Entidades;
     using Modelo;
     using Modelo.Dto;
-    using Modelo.Dto.Sistema;
+    using static Modelo.Dto.Sistema;
     using Modelo.Entidades;
-    using Modelo.Util;
     using Ixvinia2003;
 
     /// <summary>

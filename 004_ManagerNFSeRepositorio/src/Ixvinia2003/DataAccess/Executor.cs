@@ -117,7 +117,7 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003.DataAccess
             {
                 DatabaseManager databaseManager;
 
-                if (configBanco.TipoBanco == Modelo.Dto.BancoDados.ProviderBanco.MsSql)
+                if (configBanco.TipoBanco == Modelo.Dto.BancoDados.ProviderBanco.SqlServer)
                     databaseManager = new DatabaseManagerSqlServer
                     {
                         ConnectionString = configBanco.ConnectionString

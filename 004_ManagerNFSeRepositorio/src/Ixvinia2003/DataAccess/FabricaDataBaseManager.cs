@@ -10,7 +10,7 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003.DataAccess
             DatabaseManager databaseManager = null;
             switch (tipoBanco)
             {
-                case Modelo.Dto.BancoDados.ProviderBanco.MsSql:
+                case Modelo.Dto.BancoDados.ProviderBanco.SqlServer:
                     databaseManager = new DatabaseManagerSqlServer
                     {
                         ConnectionString = connectionString
