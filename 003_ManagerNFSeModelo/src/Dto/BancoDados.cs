@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
@@ -20,13 +21,13 @@ namespace ManagerNFSe.Modelo.Dto
         /// <summary>
         /// True when ConnectionStringArquivo holds the encrypted text.
         /// </summary>
-        [XmlElement()]
+        [XmlElement(), Browsable(false)]
         public bool Criptografado { get; set; }
 
         /// <summary>
         /// The connection string as stored in the file.
         /// </summary>
-        [XmlElement("ConnectionString")]
+        [XmlElement("ConnectionString"), Browsable(false)]
         public string ConnectionStringArquivo { get; set; }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
@@ -96,7 +97,7 @@ namespace ManagerNFSe.Modelo.Dto
             [XmlElement()]
             public string Senha { get; set; }
 
-            [XmlElement()]
+            [XmlElement(), Browsable(false)]
             public bool Criptografado { get; set; }
 
             [XmlElement()]

@@ -71,11 +71,11 @@ namespace ManagerNFSe.Modelo.Entidades
         }
 
         /// <summary>
-        /// The InfNfse element of the first NFS-e in the document, or null.
+        /// The Nfse element (holding InfNfse) of the first NFS-e in the document, or null.
         /// </summary>
         public static XElement ObterElementoNFse(XDocument xml)
         {
-            return xml.Descendants(XName.Get("InfNfse", Tipos)).FirstOrDefault();
+            return xml.Descendants(XName.Get("Nfse", Tipos)).FirstOrDefault();
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace ManagerNFSe.Modelo.Entidades
         /// </summary>
         public static NotaPesquisaDto ObterDadosNota(string xml, string protocolo)
         {
-            var infNfse = ObterElementoNFse(XDocument.Parse(xml));
+            var infNfse = Filho(ObterElementoNFse(XDocument.Parse(xml)), "InfNfse");
             var identificacaoRps = Filho(infNfse, "IdentificacaoRps");
             var valores = Filho(Filho(infNfse, "Servico"), "Valores");
             var tomador = Filho(infNfse, "TomadorServico");

@@ -20,7 +20,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("CancelarNfse", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("CancelarNfse", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string CancelarNfse([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.ginfes.com.br/tipos")] string Mensagem) {
             object[] results = this.Invoke("CancelarNfse", new object[] {
                         Mensagem});
@@ -41,7 +41,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("CancelarNfseV3", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("CancelarNfseV3", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string CancelarNfseV3(string cabecalho, string xml) {
             object[] results = this.Invoke("CancelarNfseV3", new object[] {
                         cabecalho,
@@ -64,7 +64,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarLoteRps", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarLoteRps", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarLoteRps([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.ginfes.com.br/tipos")] string Mensagem) {
             object[] results = this.Invoke("ConsultarLoteRps", new object[] {
                         Mensagem});
@@ -85,7 +85,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarLoteRpsV3", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarLoteRpsV3", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarLoteRpsV3(string cabecalho, string xml) {
             object[] results = this.Invoke("ConsultarLoteRpsV3", new object[] {
                         cabecalho,
@@ -108,7 +108,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfse", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfse", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarNfse([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.ginfes.com.br/tipos")] string Mensagem) {
             object[] results = this.Invoke("ConsultarNfse", new object[] {
                         Mensagem});
@@ -129,7 +129,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfsePorRps", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfsePorRps", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarNfsePorRps([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.ginfes.com.br/tipos")] string Mensagem) {
             object[] results = this.Invoke("ConsultarNfsePorRps", new object[] {
                         Mensagem});
@@ -150,7 +150,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfsePorRpsV3", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfsePorRpsV3", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarNfsePorRpsV3(string cabecalho, string xml) {
             object[] results = this.Invoke("ConsultarNfsePorRpsV3", new object[] {
                         cabecalho,
@@ -173,7 +173,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfseV3", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarNfseV3", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarNfseV3(string cabecalho, string xml) {
             object[] results = this.Invoke("ConsultarNfseV3", new object[] {
                         cabecalho,
@@ -196,7 +196,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("RecepcionarLoteRps", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("RecepcionarLoteRps", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string RecepcionarLoteRps([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.ginfes.com.br/tipos")] string Mensagem) {
             object[] results = this.Invoke("RecepcionarLoteRps", new object[] {
                         Mensagem});
@@ -217,7 +217,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("RecepcionarLoteRpsV3", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("RecepcionarLoteRpsV3", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string RecepcionarLoteRpsV3(string cabecalho, string xml) {
             object[] results = this.Invoke("RecepcionarLoteRpsV3", new object[] {
                         cabecalho,
@@ -240,7 +240,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarSituacaoLoteRps", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarSituacaoLoteRps", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarSituacaoLoteRps([System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.ginfes.com.br/tipos")] string Mensagem) {
             object[] results = this.Invoke("ConsultarSituacaoLoteRps", new object[] {
                         Mensagem});
@@ -261,7 +261,7 @@ namespace ManagerNFSe.Sefaz.Ginfes.WebService {
         
         /// <remarks/>
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.7.2612.0")]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarSituacaoLoteRpsV3", Binding="ServiceGinfesImplServiceSoapBinding", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("ConsultarSituacaoLoteRpsV3", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public string ConsultarSituacaoLoteRpsV3(string cabecalho, string xml) {
             object[] results = this.Invoke("ConsultarSituacaoLoteRpsV3", new object[] {
                         cabecalho,

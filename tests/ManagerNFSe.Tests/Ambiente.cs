@@ -1,0 +1,73 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using ManagerNFSe.Modelo.Dto;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ManagerNFSe.Tests
+{
+    /// <summary>
+    /// The demo company's configuration against the Firebird demo database and the Ginfes stand-in,
+    /// with its folders in a fresh temporary directory.
+    /// </summary>
+    public static class Ambiente
+    {
+        public const string UrlGinfes = "http://127.0.0.1:8085/ServiceGinfesImpl";
+
+        public static string Raiz
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "ManagerNFSe.sln"))) dir = dir.Parent;
+                return dir.FullName;
+            }
+        }
+
+        /// <summary>
+        /// Recreates the demo database (scripts/firebird.sh) and returns its connection string.
+        /// </summary>
+        public static string RecriarBanco()
+        {
+            var processo = Process.Start(new ProcessStartInfo("bash", Path.Combine(Raiz, "scripts", "firebird.sh")) { UseShellExecute = false, RedirectStandardOutput = true });
+            var saida = processo.StandardOutput.ReadToEnd().Trim().Split('\n');
+            processo.WaitForExit();
+            Assert.Equal(0, processo.ExitCode);
+            return saida[saida.Length - 1];
+        }
+
+        public static ConfigAplicacaoDto Configuracao(string conexao)
+        {
+            var pasta = Path.Combine(Path.GetTempPath(), "managernfse-" + Guid.NewGuid().ToString("N"));
+            var config = new ConfigAplicacaoDto { NomeCertificado = Amostras.NomeCertificado };
+            var dirs = config.DiretoriosAplicacao;
+            dirs.DirEnvio = Criar(pasta, "Envio");
+            dirs.DirRetorno = Criar(pasta, "Retorno");
+            dirs.DirValidacaoErro = Criar(pasta, "Erro");
+            dirs.DirTratamento = Criar(pasta, "Tratamento");
+            dirs.DirImpressao = Criar(pasta, "Impressao");
+            dirs.DirBackup = Criar(pasta, "Backup");
+            dirs.DirTemp = Criar(pasta, "Temp");
+            config.ConfigSistema.NomeEmpresa = "Demonstração Serviços Ltda";
+            config.ConfigSistema.Empresa = 1;
+            config.ConfigSistema.SerieNota = "1";
+            config.ConfigSistema.CidadePrestacaoServico = Sistema.LocalPrestacao.Prestador;
+            config.ConfigWebService.Cidade = "RibeiraoPreto";
+            config.ConfigWebService.TempoResposta = 1;
+            config.ConfigWebService.Url = UrlGinfes;
+            config.ConfigBancoDados.TipoBanco = BancoDados.ProviderBanco.Firebird;
+            config.ConfigBancoDados.ConnectionString = conexao;
+            config.Emitente.CnpjPrestador = "27451938000184";
+            config.Emitente.InscricaoMunicipal = "123456";
+            config.Emitente.CodigoCnae = "6209100";
+            return config;
+        }
+
+        private static string Criar(string pasta, string nome)
+        {
+            return Directory.CreateDirectory(Path.Combine(pasta, nome)).FullName;
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using ManagerNFSe.Modelo.Dto;
+using ManagerNFSe.Repositorio;
+using ManagerNFSe.Repositorio.Engine;
+using ManagerNFSe.Repositorio.Ixvinia2003.DataAccess;
+using Xunit;
+
+namespace ManagerNFSe.Tests
+{
+    /// <summary>
+    /// The Ixvinia2003 processor as Registry joins it, against the Firebird demo database.
+    /// </summary>
+    public class ProcessadorIxvinia2003Tests
+    {
+        private static readonly XNamespace Tipos = "http://www.ginfes.com.br/tipos_v03.xsd";
+        private readonly ConfigAplicacaoDto _config = Ambiente.Configuracao(Ambiente.RecriarBanco());
+
+        private IProcessadorRps Processador()
+        {
+            return Registry.ObterProcessador(_config);
+        }
+
+        private static object Campo(string campo, int codControle)
+        {
+            return Executor.GetDataTable($"select {campo} from NotasFiscais where CodControle = {codControle}").Rows[0][0];
+        }
+
+        [Fact]
+        public void PesquisaPendentesPorDataENumeroEAutorizadas()
+        {
+            _config.ConfigSistema.ModoGeracaoRps = Sistema.TipoGeracaoRps.NumDocumento;
+            var processador = Processador();
+
+            var pendentes = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 101, 103);
+
+            Assert.Equal(new[] { 101, 102, 103 }, pendentes.Select(x => x.NumeroNota).OrderBy(x => x));
+            Assert.All(pendentes, x => Assert.False(string.IsNullOrEmpty(x.Tomador)));
+            Assert.Empty(processador.ObterListaNotasPendentes(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2), 101, 103));
+
+            Assert.Contains(processador.ObterListaNotasEnviadas(DateTime.Today.AddDays(-1), DateTime.Today, 0, 999999), x => x.NumeroNota == 100);
+            Assert.Contains(processador.ObterListaAReimprimir(DateTime.Today.AddDays(-1), DateTime.Today, 0, 999999, 0, 999999, "", "ZZZZZZZ"), x => x.NumeroNota == 100);
+        }
+
+        [Fact]
+        public void LoteEnviadoETratadoAtualizaABaseECancelamentoMarcaStatus4()
+        {
+            var processador = Processador();
+            var nota = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 0, 0).Single(x => x.NumeroNota == 103);
+            processador.NotasDtoParaGeracao = new[] { nota }.ToList();
+
+            var lote = processador.ObtemLoteRPS();
+
+            Assert.Equal(string.Empty, processador.ValidarLote(lote));
+            Assert.Equal(1, Convert.ToInt32(Campo("StatusNFe", nota.CodControle)));
+            var rps = Convert.ToInt32(Campo("SequenciaLoteNFe", nota.CodControle));
+            Assert.True(rps > 0);
+            processador.SalvarLoteParaEnvio(lote);
+            Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirEnvio, "103_ENV.Xml")));
+
+            string validacao = null;
+            processador.OnValidacao += mensagem => validacao = mensagem;
+            var divergente = NfseDoLote(lote.XML, 5001, "999.99");
+            Assert.False(processador.TratarNota(new EstruturaArquivoDto { XmlRetorno = divergente }));
+            Assert.NotNull(validacao);
+            Assert.Equal(1, Convert.ToInt32(Campo("StatusNFe", nota.CodControle)));
+
+            Assert.True(processador.TratarNota(new EstruturaArquivoDto { XmlRetorno = NfseDoLote(lote.XML, 5001, null), NumeroProtocolo = "9" }));
+            Assert.Equal(2, Convert.ToInt32(Campo("StatusNFe", nota.CodControle)));
+            Assert.Equal(5001, Convert.ToInt32(Campo("CampoChaveNFe", nota.CodControle)));
+            Assert.Equal(1, Convert.ToInt32(Executor.GetDataTable($"select count(*) from NotaFiscalEletronica where CodControle = {nota.CodControle}").Rows[0][0]));
+
+            Assert.True(processador.AtualizarNotaCancelada(nota));
+            Assert.Equal(4, Convert.ToInt32(Campo("StatusNFe", nota.CodControle)));
+        }
+
+        [Fact]
+        public void SequenciaRpsEOrdemDasNotasEnviadas()
+        {
+            var processador = Processador();
+            Assert.True(processador.AtualizarSequenciaRps(50));
+            Assert.Equal(50, processador.ObterSequenciaRps());
+
+            _config.ConfigSistema.ModoGeracaoRps = Sistema.TipoGeracaoRps.NumDocumento;
+            var pendentes = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 101, 104);
+
+            Assert.True(processador.VerificarSequenciaNotaEnviada(pendentes.Single(x => x.NumeroNota == 101)));
+            Assert.False(processador.VerificarSequenciaNotaEnviada(pendentes.Single(x => x.NumeroNota == 103)));
+            Assert.NotEmpty(processador.SequenciaNotas);
+        }
+
+        [Fact]
+        public void TestarConexaoInformaFalha()
+        {
+            Assert.True(Executor.TestarConexao(_config.ConfigBancoDados));
+
+            var errada = new BancoDados { TipoBanco = BancoDados.ProviderBanco.Firebird, ConnectionString = _config.ConfigBancoDados.ConnectionString.Replace("masterkey", "errada") };
+            Assert.False(Executor.TestarConexao(errada));
+            Assert.False(string.IsNullOrEmpty(Executor.MensagemErro));
+        }
+
+        /// <summary>
+        /// The NFS-e the city would issue for the batch's first RPS: its identification, services and
+        /// customer, with another service value when one is given.
+        /// </summary>
+        public static string NfseDoLote(string xmlLote, int numero, string valorServicos)
+        {
+            var infRps = XDocument.Parse(xmlLote).Descendants(Tipos + "InfRps").First();
+            var servico = new XElement(infRps.Element(Tipos + "Servico"));
+            if (valorServicos != null) servico.Element(Tipos + "Valores").Element(Tipos + "ValorServicos").Value = valorServicos;
+            var nfse = new XElement(Tipos + "CompNfse", new XElement(Tipos + "Nfse", new XElement(Tipos + "InfNfse",
+                new XElement(Tipos + "Numero", numero),
+                new XElement(Tipos + "CodigoVerificacao", "V" + numero),
+                new XElement(Tipos + "DataEmissao", DateTime.Now.ToString("s")),
+                infRps.Element(Tipos + "IdentificacaoRps"),
+                new XElement(Tipos + "DataEmissaoRps", infRps.Element(Tipos + "DataEmissao").Value),
+                servico,
+                new XElement(Tipos + "TomadorServico", infRps.Element(Tipos + "Tomador").Elements()))));
+            return nfse.ToString(SaveOptions.DisableFormatting);
+        }
+    }
+}
