@@ -26,6 +26,27 @@ namespace ManagerNFSe.Tests
             }
         }
 
+        private static Process ginfes;
+
+        /// <summary>
+        /// Starts the Ginfes stand-in (stubs/ginfes) unless one already answers on its port.
+        /// </summary>
+        public static void GarantirGinfes()
+        {
+            try
+            {
+                new System.Net.Sockets.TcpClient("127.0.0.1", 8085).Close();
+                return;
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+            }
+
+            ginfes = Process.Start(new ProcessStartInfo("python3", Path.Combine(Raiz, "stubs", "ginfes", "ginfes_stub.py") + " --port 8085") { UseShellExecute = false, RedirectStandardOutput = true });
+            ginfes.StandardOutput.ReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => ginfes.Kill();
+        }
+
         /// <summary>
         /// Recreates the demo database (scripts/firebird.sh) and returns its connection string.
         /// </summary>

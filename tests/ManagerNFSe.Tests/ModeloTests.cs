@@ -41,7 +41,7 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void AssinaturaXmlAssinaMensagemQueSignedXmlVerifica()
         {
-            var mensagem = "<ConsultarSituacaoLoteRpsEnvio xmlns=\"http://www.ginfes.com.br/servico_consultar_situacao_lote_rps_envio_v03.xsd\" xmlns:tipos=\"http://www.ginfes.com.br/tipos_v03.xsd\"><Prestador><tipos:Cnpj>11222333000181</tipos:Cnpj><tipos:InscricaoMunicipal>123456</tipos:InscricaoMunicipal></Prestador><Protocolo>42</Protocolo></ConsultarSituacaoLoteRpsEnvio>";
+            var mensagem = "<ConsultarSituacaoLoteRpsEnvio xmlns=\"http://www.ginfes.com.br/servico_consultar_situacao_lote_rps_envio_v03.xsd\" xmlns:tipos=\"http://www.ginfes.com.br/tipos_v03.xsd\"><Prestador><tipos:Cnpj>27451938000184</tipos:Cnpj><tipos:InscricaoMunicipal>123456</tipos:InscricaoMunicipal></Prestador><Protocolo>42</Protocolo></ConsultarSituacaoLoteRpsEnvio>";
             var assinatura = new AssinaturaXML("ConsultarSituacaoLoteRpsEnvio", Amostras.Certificado);
 
             Assert.Equal(0, assinatura.AssinarRps(mensagem, string.Empty));
@@ -81,7 +81,7 @@ namespace ManagerNFSe.Tests
 
         private static string LoteAssinado(string rps)
         {
-            var lote = new LoteRPS { NumeroLote = 5, NumeroCNPJ = 11222333000181, InscricaoMunicipal = "123456" };
+            var lote = new LoteRPS { NumeroLote = 5, NumeroCNPJ = 27451938000184, InscricaoMunicipal = "123456" };
             lote.AddNota().SetXml(rps);
             var assinatura = new AssinaturaXML("LoteRps", Amostras.Certificado);
             Assert.Equal(0, assinatura.AssinarRps(new LayoutGinfes().GeraXmlEnvioLote(lote), "LoteRps"));

@@ -155,7 +155,7 @@ namespace ManagerNFSe.Repositorio.Engine
         {
             var dir = new DirectoryInfo(Configuracao.DiretoriosAplicacao.DirEnvio);
 
-            foreach (var item in dir.GetFiles("*ENV.xml"))
+            foreach (var item in dir.GetFiles("*ENV.*"))
             {
                 try
                 {

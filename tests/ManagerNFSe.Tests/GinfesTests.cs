@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ManagerNFSe.Modelo.Dto;
+using ManagerNFSe.Modelo.Entidades;
+using ManagerNFSe.Repositorio;
+using ManagerNFSe.Repositorio.Engine;
+using Xunit;
+
+namespace ManagerNFSe.Tests
+{
+    /// <summary>
+    /// The web-service clients through the engines, as the screens call them, against the Ginfes stand-in.
+    /// </summary>
+    public class GinfesTests
+    {
+        private readonly ConfigAplicacaoDto _config = Ambiente.Configuracao(Ambiente.RecriarBanco());
+
+        public GinfesTests()
+        {
+            Ambiente.GarantirGinfes();
+        }
+
+        /// <summary>
+        /// Signs and saves the batch in DirEnvio and lets EngineEnvioLote send what it finds there.
+        /// </summary>
+        public static EstruturaArquivoDto EnviarLote(IProcessadorRps processador, string rps)
+        {
+            var lote = new LoteRPS { NumeroLote = 7, NumeroCNPJ = 27451938000184, InscricaoMunicipal = "123456" };
+            lote.AddNota().SetXml(rps);
+            processador.SalvarLoteXmlParaEnvio(new LayoutGinfes().GeraXmlEnvioLote(lote));
+
+            var engine = new EngineEnvioLote(processador);
+            var enviado = new ManualResetEvent(false);
+            engine.OnEnvioCompleted += () => enviado.Set();
+            engine.IniciaMonitoramento();
+            Assert.True(enviado.WaitOne(60000));
+
+            var numero = new LayoutGinfes().ObterNumeroNota(new LayoutGinfes().GeraXmlEnvioLote(lote));
+            return UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(processador.ConfigAplicacao.DiretoriosAplicacao.DirRetorno, numero + "_RET.xml")));
+        }
+
+        [Fact]
+        public void LoteEnviadoConsultadoRecebidoECancelado()
+        {
+            var processador = Registry.ObterProcessador(_config);
+            var retorno = EnviarLote(processador, Amostras.Rps);
+
+            Assert.Equal(StatusNota.EnviadaProcessamento, retorno.Status);
+            Assert.False(string.IsNullOrEmpty(retorno.NumeroProtocolo));
+
+            var consulta = new EngineConsultaLote(processador);
+            consulta.ConsultarSituacaoLote(_config.Emitente.CnpjPrestador, _config.Emitente.InscricaoMunicipal, retorno);
+            Assert.Equal(StatusNota.EnviadaProcessamento, retorno.Status);
+
+            Assert.True(consulta.ConsultarLote("10", retorno.NumeroProtocolo));
+            var tratamento = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, "10_TRAT.xml")));
+            var nfse = LayoutGinfes.ObterDadosNota(tratamento.XmlRetorno, retorno.NumeroProtocolo);
+            Assert.Equal(10, nfse.NumeroNota);
+            Assert.Equal(150.0, nfse.ValorTotal);
+            Assert.Equal("44555666000199", nfse.CNPJTomador);
+            Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirImpressao, $"10_{nfse.ChaveAcesso}.xml")));
+
+            var envio = new EngineEnvioLote(processador);
+            var nota = new NotaPesquisaDto { NumeroNota = 10, NumeroNotaServico = nfse.NumeroNotaServico, Serie = "1" };
+            Assert.Equal(StatusNota.Autorizada, envio.ConsultarNotaRps(nota).Status);
+            Assert.Equal(StatusNota.Autorizada, envio.ConsultaNotaPorNumero(new NotaPesquisaDto { NumeroNota = nfse.NumeroNotaServico }).Status);
+
+            var cancelamento = new EngineCancelamento(processador);
+            cancelamento.CancelarNFse(nota);
+            Assert.Contains("cancelad", cancelamento.ConsultarSituacaoNota(nfse.NumeroNotaServico.ToString()), StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void ProtocoloDesconhecidoEServidorForaDoAr()
+        {
+            var consulta = new EngineConsultaLote(Registry.ObterProcessador(_config));
+
+            Assert.False(consulta.ConsultarLote("99", "123456789"));
+            var erro = Directory.GetFiles(_config.DiretoriosAplicacao.DirValidacaoErro, "99_*").Single();
+            Assert.NotEmpty(UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(erro)).Mensagem);
+
+            _config.ConfigWebService.Url = "http://127.0.0.1:1/ServiceGinfesImpl";
+            var falha = Assert.Throws<ApplicationException>(() => consulta.ConsultarLote("99", "123456789"));
+            Assert.Contains("Erro ao efetuar operação com a GINFES", falha.Message);
+        }
+    }
+}
