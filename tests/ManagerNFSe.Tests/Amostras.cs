@@ -15,14 +15,23 @@ namespace ManagerNFSe.Tests
             get { return new CertificadoDigital().BuscarCertificado(NomeCertificado); }
         }
 
-        public const string Rps =
-            "<tipos:Rps><tipos:InfRps Id=\"000010\"><tipos:IdentificacaoRps><tipos:Numero>10</tipos:Numero><tipos:Serie>1</tipos:Serie><tipos:Tipo>1</tipos:Tipo></tipos:IdentificacaoRps>" +
+        /// <summary>
+        /// An RPS as GeradorXMLNota writes it; each test takes its own number, as the stand-in keeps
+        /// every RPS it issued.
+        /// </summary>
+        public static string Rps(int numero)
+        {
+            return RpsModelo.Replace("{n}", numero.ToString());
+        }
+
+        private const string RpsModelo =
+            "<tipos:Rps><tipos:InfRps Id=\"R{n}\"><tipos:IdentificacaoRps><tipos:Numero>{n}</tipos:Numero><tipos:Serie>1</tipos:Serie><tipos:Tipo>1</tipos:Tipo></tipos:IdentificacaoRps>" +
             "<tipos:DataEmissao>2026-12-10T10:00:00</tipos:DataEmissao><tipos:NaturezaOperacao>1</tipos:NaturezaOperacao><tipos:OptanteSimplesNacional>2</tipos:OptanteSimplesNacional><tipos:IncentivadorCultural>2</tipos:IncentivadorCultural><tipos:Status>1</tipos:Status>" +
             "<tipos:Servico><tipos:Valores><tipos:ValorServicos>150.00</tipos:ValorServicos><tipos:IssRetido>2</tipos:IssRetido><tipos:ValorIss>3.00</tipos:ValorIss><tipos:BaseCalculo>150.00</tipos:BaseCalculo><tipos:Aliquota>0.0200</tipos:Aliquota><tipos:ValorLiquidoNfse>150.00</tipos:ValorLiquidoNfse></tipos:Valores>" +
             "<tipos:ItemListaServico>1.07</tipos:ItemListaServico><tipos:CodigoTributacaoMunicipio>620910000</tipos:CodigoTributacaoMunicipio><tipos:Discriminacao>Suporte técnico</tipos:Discriminacao><tipos:CodigoMunicipio>3543402</tipos:CodigoMunicipio></tipos:Servico>" +
             "<tipos:Prestador><tipos:Cnpj>27451938000184</tipos:Cnpj><tipos:InscricaoMunicipal>123456</tipos:InscricaoMunicipal></tipos:Prestador>" +
             "<tipos:Tomador><tipos:IdentificacaoTomador><tipos:CpfCnpj><tipos:Cnpj>44555666000199</tipos:Cnpj></tipos:CpfCnpj></tipos:IdentificacaoTomador><tipos:RazaoSocial>Cliente Exemplo Ltda</tipos:RazaoSocial>" +
-            "<tipos:Endereco><tipos:Endereco>Rua A</tipos:Endereco><tipos:Numero>10</tipos:Numero><tipos:Bairro>Centro</tipos:Bairro><tipos:CodigoMunicipio>3543402</tipos:CodigoMunicipio><tipos:Uf>SP</tipos:Uf><tipos:Cep>14010000</tipos:Cep></tipos:Endereco>" +
+            "<tipos:Endereco><tipos:Endereco>Rua A</tipos:Endereco><tipos:Numero>100</tipos:Numero><tipos:Bairro>Centro</tipos:Bairro><tipos:CodigoMunicipio>3543402</tipos:CodigoMunicipio><tipos:Uf>SP</tipos:Uf><tipos:Cep>14010000</tipos:Cep></tipos:Endereco>" +
             "<tipos:Contato><tipos:Email>cliente@example.com</tipos:Email></tipos:Contato></tipos:Tomador></tipos:InfRps></tipos:Rps>";
 
         public const string Nfse =

@@ -45,7 +45,8 @@ namespace ManagerNFSe.Tests
         public void LoteEnviadoConsultadoRecebidoECancelado()
         {
             var processador = Registry.ObterProcessador(_config);
-            var retorno = EnviarLote(processador, Amostras.Rps);
+            var numero = new Random().Next(1000, 999999);
+            var retorno = EnviarLote(processador, Amostras.Rps(numero));
 
             Assert.Equal(StatusNota.EnviadaProcessamento, retorno.Status);
             Assert.False(string.IsNullOrEmpty(retorno.NumeroProtocolo));
@@ -54,16 +55,16 @@ namespace ManagerNFSe.Tests
             consulta.ConsultarSituacaoLote(_config.Emitente.CnpjPrestador, _config.Emitente.InscricaoMunicipal, retorno);
             Assert.Equal(StatusNota.EnviadaProcessamento, retorno.Status);
 
-            Assert.True(consulta.ConsultarLote("10", retorno.NumeroProtocolo));
-            var tratamento = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, "10_TRAT.xml")));
+            Assert.True(consulta.ConsultarLote(numero.ToString(), retorno.NumeroProtocolo));
+            var tratamento = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, numero + "_TRAT.xml")));
             var nfse = LayoutGinfes.ObterDadosNota(tratamento.XmlRetorno, retorno.NumeroProtocolo);
-            Assert.Equal(10, nfse.NumeroNota);
+            Assert.Equal(numero, nfse.NumeroNota);
             Assert.Equal(150.0, nfse.ValorTotal);
             Assert.Equal("44555666000199", nfse.CNPJTomador);
-            Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirImpressao, $"10_{nfse.ChaveAcesso}.xml")));
+            Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirImpressao, $"{numero}_{nfse.ChaveAcesso}.xml")));
 
             var envio = new EngineEnvioLote(processador);
-            var nota = new NotaPesquisaDto { NumeroNota = 10, NumeroNotaServico = nfse.NumeroNotaServico, Serie = "1" };
+            var nota = new NotaPesquisaDto { NumeroNota = numero, NumeroNotaServico = nfse.NumeroNotaServico, Serie = "1" };
             Assert.Equal(StatusNota.Autorizada, envio.ConsultarNotaRps(nota).Status);
             Assert.Equal(StatusNota.Autorizada, envio.ConsultaNotaPorNumero(new NotaPesquisaDto { NumeroNota = nfse.NumeroNotaServico }).Status);
 

@@ -58,8 +58,8 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void LoteAssinadoPassaNosSchemasEUmIncompletoNao()
         {
-            Assert.Equal(string.Empty, Validar(LoteAssinado(Amostras.Rps)));
-            Assert.NotEqual(string.Empty, Validar(LoteAssinado(Amostras.Rps.Replace("<tipos:Discriminacao>Suporte técnico</tipos:Discriminacao>", string.Empty))));
+            Assert.Equal(string.Empty, Validar(LoteAssinado(Amostras.Rps(10))));
+            Assert.NotEqual(string.Empty, Validar(LoteAssinado(Amostras.Rps(10).Replace("<tipos:Discriminacao>Suporte técnico</tipos:Discriminacao>", string.Empty))));
         }
 
         [Fact]
