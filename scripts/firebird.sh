@@ -5,6 +5,7 @@
 #                                   (default .run/db/ixvinia.fdb) from
 #                                   004_ManagerNFSeRepositorio/sql/{schema,demo}.sql and print
 #                                   the connection string.
+#   MANTER=1 scripts/firebird.sh    the same, but an existing database is kept as it is.
 #   scripts/firebird.sh stop        stop the server this script started (PID in .run/firebird.pid)
 set -euo pipefail
 
@@ -49,6 +50,9 @@ if ! listening; then
   listening || { echo "firebird did not start, see $RUN/firebird.log" >&2; exit 1; }
 fi
 
+CONEXAO="User=SYSDBA;Password=masterkey;Database=$DB;DataSource=127.0.0.1;Port=3050;Dialect=3;Charset=WIN1252;Pooling=false;ServerType=0"
+if [ "${MANTER:-}" = 1 ] && [ -e "$DB" ]; then echo "$CONEXAO"; exit 0; fi
+
 # (d) (re)create the database
 "${FBUSER[@]}" test -w "$(dirname "$DB")" || chown firebird:firebird "$(dirname "$DB")"
 ISQL=(isql-fb -q -user SYSDBA -password masterkey)
@@ -60,4 +64,4 @@ echo "create database '127.0.0.1:$DB' default character set WIN1252;" | "${ISQL[
 "${ISQL[@]}" -bail -ch UTF8 -i "$SQL/schema.sql" "127.0.0.1:$DB"
 "${ISQL[@]}" -bail -ch UTF8 -i "$SQL/demo.sql" "127.0.0.1:$DB"
 
-echo "User=SYSDBA;Password=masterkey;Database=$DB;DataSource=127.0.0.1;Port=3050;Dialect=3;Charset=WIN1252;Pooling=false;ServerType=0"
+echo "$CONEXAO"

@@ -322,7 +322,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                         // Reads the default command for "htmlfile", keeps the text after the last
                         // backslash and cuts it at ".exe". For example, "C:\Apps\browser.exe" "%1"
                         // becomes browser, which is then started by bare name.
-                        string navArg = Registry.ClassesRoot.OpenSubKey(@"htmlfile\shell\open\command", false).GetValue(string.Empty).ToString();
+                        string navArg = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"htmlfile\shell\open\command", false).GetValue(string.Empty).ToString();
                         string browserPath = navArg.Substring(navArg.LastIndexOf(@"\") + 1).ToLower();
                         browserPath = browserPath.Substring(0, browserPath.LastIndexOf(".exe"));
                         Process.Start(browserPath, link);

@@ -29,7 +29,7 @@ namespace ManagerNFSe.Modelo.Dto
         public int IntervaloPesquisa { get; set; }
 
         [XmlElement()]
-        public bool LayoutPersonalizado { get; set; }
+        public string LayoutPersonalizado { get; set; }
 
         [XmlElement()]
         public string CaminhoLogotipo { get; set; }
