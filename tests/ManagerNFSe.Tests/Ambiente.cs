@@ -59,6 +59,15 @@ namespace ManagerNFSe.Tests
             return saida[saida.Length - 1];
         }
 
+        /// <summary>
+        /// A recreated database numbers its RPS from 1 again; a random start keeps them new at the
+        /// stand-in, which refuses an RPS it has already issued.
+        /// </summary>
+        public static void NumerarRpsAoAcaso(ConfigAplicacaoDto config)
+        {
+            Assert.True(ManagerNFSe.Repositorio.Registry.ObterProcessador(config).AtualizarSequenciaRps(new Random().Next(1000, 900000)));
+        }
+
         public static ConfigAplicacaoDto Configuracao(string conexao)
         {
             var pasta = Path.Combine(Path.GetTempPath(), "managernfse-" + Guid.NewGuid().ToString("N"));
