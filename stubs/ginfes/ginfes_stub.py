@@ -5,9 +5,7 @@
 # It keeps real state: a received batch (EnviarLoteRpsEnvio) gets a protocol and is processed:
 # every RPS becomes an NFS-e (numbered per provider CNPJ, with a verification code), or the whole
 # batch ends "processed with error" with its messages. NFS-e can be queried by protocol, by RPS and
-# by number / period, and cancelled. With --dir the state is kept in STATEDIR/estado.json, and an
-# optional STATEDIR/prestadores.json ({"CNPJ": {"RazaoSocial":..,"Endereco":{..},"Contato":{..}}})
-# supplies the provider data printed on the NFS-e.
+# by number / period, and cancelled. With --dir the state is kept in STATEDIR/estado.json.
 #
 #   python3 stubs/ginfes/ginfes_stub.py [--port 8085] [--dir STATEDIR] [--atraso SEG] [-v]
 #
@@ -46,7 +44,6 @@ NS_RESP = {
     "ConsultarNfsePorRpsV3": G + "servico_consultar_nfse_rps_resposta_v03.xsd",
     "ConsultarNfseV3": G + "servico_consultar_nfse_resposta_v03.xsd",
     "CancelarNfse": G + "servico_cancelar_nfse_resposta",
-    "CancelarNfseV3": G + "servico_cancelar_nfse_resposta_v03.xsd",
 }
 
 # Codes used by this stand-in (ABRASF style): code -> (message, correction).
@@ -71,7 +68,6 @@ UF_IBGE = {"11": "RO", "12": "AC", "13": "AM", "14": "RR", "15": "PA", "16": "AP
 
 TRAVA = threading.RLock()
 CFG = {"pasta": None, "atraso": 0.0, "verbose": False}
-PRESTADORES = {}
 ESTADO = {"protocolo": int(time.time()), "seq_nfse": {}, "lotes": {}, "nfse": {}, "rps": {}}
 
 # ---------------------------------------------------------------- XML helpers
@@ -186,11 +182,10 @@ def salvar():
 
 def carregar(pasta):
     os.makedirs(pasta, exist_ok=True)
-    for nome, alvo in (("estado.json", ESTADO), ("prestadores.json", PRESTADORES)):
-        arq = os.path.join(pasta, nome)
-        if os.path.exists(arq):
-            with open(arq, encoding="utf-8") as f:
-                alvo.update(json.load(f))
+    arq = os.path.join(pasta, "estado.json")
+    if os.path.exists(arq):
+        with open(arq, encoding="utf-8") as f:
+            ESTADO.update(json.load(f))
 
 def chave_rps(cnpj, numero, serie, tipo):
     return "%s|%d|%s|%s" % (cnpj, int(numero), serie.strip(), (tipo or "1").strip())
@@ -288,20 +283,13 @@ def confirmacao(nf, municipio):
              Id="C%d" % nf["numero"])
 
 def municipio_prestador(nf, inf):
-    return (PRESTADORES.get(nf["cnpj"], {}).get("Endereco") or {}).get("CodigoMunicipio") or \
-        texto(inf, "Servico", "CodigoMunicipio")
+    return texto(inf, "Servico", "CodigoMunicipio")
 
 def prestador_servico(nf, municipio):
-    p = PRESTADORES.get(nf["cnpj"], {})
-    end, cont = p.get("Endereco") or {}, p.get("Contato") or {}
     return T("PrestadorServico",
              T("IdentificacaoPrestador", T("Cnpj", nf["cnpj"]), T("InscricaoMunicipal", nf["im"]) if nf["im"] else None),
-             T("RazaoSocial", p.get("RazaoSocial") or "PRESTADOR %s" % nf["cnpj"]),
-             T("NomeFantasia", p["NomeFantasia"]) if p.get("NomeFantasia") else None,
-             T("Endereco", *[T(k, end[k]) for k in ("Endereco", "Numero", "Complemento", "Bairro") if end.get(k)],
-               T("CodigoMunicipio", municipio), T("Uf", end.get("Uf") or uf(municipio)),
-               T("Cep", end["Cep"]) if end.get("Cep") else None),
-             T("Contato", *[T(k, cont[k]) for k in ("Telefone", "Email") if cont.get(k)]) if cont else None)
+             T("RazaoSocial", "PRESTADOR %s" % nf["cnpj"]),
+             T("Endereco", T("CodigoMunicipio", municipio), T("Uf", uf(municipio))))
 
 def comp_nfse(nf, ns):
     inf = ler_xml(nf["rps"])
@@ -450,25 +438,9 @@ def cancelar_v2(msg, cab):
     return resposta(op, "CancelarNfseResposta", [E(R, "Sucesso", "true"), E(R, "DataHora", nf["cancelamento"]["datahora"])],
                     NS_TIPOS_V2)
 
-def cancelar_v3(msg, cab):
-    op = "CancelarNfseV3"
-    doc, erros = abrir(msg, "CancelarNfseEnvio", cab)
-    if not erros and not assinado(doc):
-        erros = [erro("E157")]
-    if not erros:
-        ident = busca(doc, "IdentificacaoNfse")
-        numero = texto(ident, "Numero") if ident is not None else texto(doc, "NumeroNfse")
-        cnpj = digitos(texto(ident, "Cnpj") if ident is not None else texto(doc, "Prestador", "Cnpj"))
-        erros, nf = cancelar(cnpj, numero, texto(busca(doc, "InfPedidoCancelamento"), "CodigoCancelamento"))
-    if erros:
-        return resposta(op, "CancelarNfseResposta", [lista_erros(erros)])
-    conf = confirmacao(nf, municipio_prestador(nf, ler_xml(nf["rps"])))
-    return resposta(op, "CancelarNfseResposta", [E(NS_RESP[op], "Cancelamento", conf)])
-
-
 OPERACOES = {"RecepcionarLoteRpsV3": recepcionar_lote, "ConsultarSituacaoLoteRpsV3": consultar_situacao,
              "ConsultarLoteRpsV3": consultar_lote, "ConsultarNfsePorRpsV3": consultar_por_rps,
-             "ConsultarNfseV3": consultar_nfse, "CancelarNfse": cancelar_v2, "CancelarNfseV3": cancelar_v3}
+             "ConsultarNfseV3": consultar_nfse, "CancelarNfse": cancelar_v2}
 
 # ---------------------------------------------------------------- SOAP over HTTP
 def ler_envelope(corpo, soap_action):
@@ -537,7 +509,7 @@ class Tratador(BaseHTTPRequestHandler):
 def main():
     ap = argparse.ArgumentParser(description="Stand-in for the Ginfes NFS-e SOAP web service.")
     ap.add_argument("--port", type=int, default=8085)
-    ap.add_argument("--dir", help="folder for estado.json (and optional prestadores.json); default: memory only")
+    ap.add_argument("--dir", help="folder for estado.json; default: memory only")
     ap.add_argument("--atraso", type=float, default=0.0,
                     help="seconds a batch stays 'not processed' (Situacao 2) before processing; default 0")
     ap.add_argument("-v", "--verbose", action="store_true", help="log every request on stderr")
