@@ -48,11 +48,13 @@ namespace ManagerNFSe.Tests
         }
 
         /// <summary>
-        /// Recreates the demo database (scripts/firebird.sh) and returns its connection string.
+        /// Recreates the demo database (scripts/firebird.sh) for the tests, beside the program's, and returns
+        /// its connection string.
         /// </summary>
         public static string RecriarBanco()
         {
-            var processo = Process.Start(new ProcessStartInfo("bash", Path.Combine(Raiz, "scripts", "firebird.sh")) { UseShellExecute = false, RedirectStandardOutput = true });
+            var banco = Path.Combine(Raiz, ".run", "db", "testes.fdb");
+            var processo = Process.Start(new ProcessStartInfo("bash", Path.Combine(Raiz, "scripts", "firebird.sh") + " " + banco) { UseShellExecute = false, RedirectStandardOutput = true });
             var saida = processo.StandardOutput.ReadToEnd().Trim().Split('\n');
             processo.WaitForExit();
             Assert.Equal(0, processo.ExitCode);
