@@ -7,5 +7,7 @@ cd "$raiz"
 bash scripts/instalar.sh
 bash scripts/certificado.sh
 export MANAGERNFSE_DB=$(bash scripts/firebird.sh | tail -n 1)
+bash scripts/servicos.sh
+export PATH="$raiz/stubs/navegador:$PATH"
 export MONO_IOMAP=all
 xvfb-run -a dotnet test ManagerNFSe.sln

@@ -457,6 +457,7 @@ namespace ManagerNFSe.Apresentacao
                                 case TipoDeArquivo.Completo:
                                     if (versao > _versao) {
                                         _versao = versao;
+                                        _data = data;
                                         _arquivo = nomeLimpo;
                                     }
                                     else if (data > _data && versao == _versao) {
