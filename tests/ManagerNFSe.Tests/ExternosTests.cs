@@ -115,6 +115,16 @@ namespace ManagerNFSe.Tests
             Assert.Equal(File.ReadAllBytes(nota.NomeArquivoXml), Anexo(mensagem, "text/xml"));
             Assert.Equal(File.ReadAllBytes(nota.NomeArquivoPdf), Anexo(mensagem, "application/pdf"));
 
+            // The automatic mode's _MAI request for the same invoice sends its backup XML.
+            var chave = LayoutGinfes.ObterDadosNota(xml, "9").ChaveAcesso;
+            File.WriteAllText(Path.Combine(config.ConfigImpressao.CaminhoArquivoExportacao, "101_" + chave + ".pdf"), "DANFSE");
+            var pedido = Path.Combine(config.DiretoriosAplicacao.DirTemp, "101_MAI.xml");
+            File.WriteAllText(pedido, "<Email><NumeroNota>101</NumeroNota><ChaveAcesso>" + chave + "</ChaveAcesso><EmailTomador>pedido" + numero + "@example.com</EmailTomador></Email>");
+            desde = Tamanho("smtp.log");
+            new EngineConsultaLote(processador).EnviarEmailIXVINIA50(new FileInfo(pedido));
+            Tela.Esperar(() => Mensagens(desde).Any(x => x.Contains("To: pedido" + numero)));
+            Assert.Equal(File.ReadAllBytes(nota.NomeArquivoXml), Anexo(Mensagens(desde).Single(x => x.Contains("To: pedido" + numero)), "text/xml"));
+
             desde = Tamanho("smtp.log");
             config.ConfigImpressao.ConfigEmail.EmailRemetente = "teste" + numero + "@demonstracao.example";
             var tela = new ucConfiguracao(new ConfigAplicacaoMasterDto());

@@ -462,9 +462,9 @@ namespace ManagerNFSe.Repositorio.Engine
                 string chaveAcesso = xmlIxvinia50.Root.Element("ChaveAcesso").Value;
                 arquivoEnvEmail.Numero = xmlIxvinia50.Root.Element("NumeroNota").Value;
                 arquivoEnvEmail.EmailTomador = xmlIxvinia50.Root.Element("EmailTomador").Value;
-                // The XML path is in the backup folder as number-key.xml and the PDF path is in
+                // The XML path is in the backup folder as number_key.xml and the PDF path is in
                 // the export folder as number_key.pdf; neither file is checked before sending.
-                arquivoEnvEmail.NomeArquivoXml = string.Format(@"{0}\{1}-{2}.xml", Configuracao.DiretoriosAplicacao.DirBackup, arquivoEnvEmail.Numero, chaveAcesso);
+                arquivoEnvEmail.NomeArquivoXml = string.Format(@"{0}\{1}_{2}.xml", Configuracao.DiretoriosAplicacao.DirBackup, arquivoEnvEmail.Numero, chaveAcesso);
                 arquivoEnvEmail.NomeArquivoPdf = string.Format(@"{0}\{1}_{2}.pdf", Configuracao.ConfigImpressao.CaminhoArquivoExportacao, arquivoEnvEmail.Numero, chaveAcesso);
 
 
