@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts, when they are not already answering, the stand-ins the program talks to on this machine:
 # the Ginfes web service (127.0.0.1:8085), the mail server (Python's smtpd DebuggingServer on
-# 127.0.0.1:2525; it prints each message to .run/smtp.log) and the update server
+# 127.0.0.1:2525; it prints each message to $TMPDIR/managernfse-smtp.log, one log for the machine's
+# one server, whichever checkout started it) and the update server
 # (stubs/atualizacao: downloads.example through the proxy 127.0.0.1:8086, offering two RSYSUPDATE
 # zips with the updater stand-in, built into .run/atualizacao); and registers the browser stand-in
 # (stubs/navegador, to be put on PATH) as mono's HKCR\htmlfile\shell\open\command.
@@ -15,7 +16,7 @@ if ! ouvindo 8085; then
   esperar 8085
 fi
 if ! ouvindo 2525; then
-  setsid python3 -u -W ignore -m smtpd -n -c DebuggingServer 127.0.0.1:2525 >"$run/smtp.log" 2>&1 </dev/null &
+  setsid python3 -u -W ignore -m smtpd -n -c DebuggingServer 127.0.0.1:2525 >"${TMPDIR:-/tmp}/managernfse-smtp.log" 2>&1 </dev/null &
   esperar 2525
 fi
 

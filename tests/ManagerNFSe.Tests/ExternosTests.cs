@@ -27,7 +27,8 @@ namespace ManagerNFSe.Tests
     public class ExternosTests
     {
         private const BindingFlags Membros = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        private static readonly string Run = Path.Combine(Ambiente.Raiz, ".run");
+        private static readonly string Smtp = Path.Combine(Path.GetTempPath(), "managernfse-smtp.log");
+        private static readonly string Navegador = Path.Combine(Ambiente.Raiz, ".run", "navegador.log");
         private static bool servicos;
 
         public ExternosTests()
@@ -42,11 +43,11 @@ namespace ManagerNFSe.Tests
         }
 
         /// <summary>
-        /// What a program appended to its log in .run since the given length.
+        /// What a program appended to its log since the given length.
         /// </summary>
         private static string Novo(string log, long desde)
         {
-            using (var leitor = new FileStream(Path.Combine(Run, log), FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite))
+            using (var leitor = new FileStream(log, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite))
             {
                 leitor.Seek(desde, SeekOrigin.Begin);
                 return new StreamReader(leitor).ReadToEnd();
@@ -55,7 +56,7 @@ namespace ManagerNFSe.Tests
 
         private static long Tamanho(string log)
         {
-            var arquivo = new FileInfo(Path.Combine(Run, log));
+            var arquivo = new FileInfo(log);
             return arquivo.Exists ? arquivo.Length : 0;
         }
 
@@ -65,7 +66,7 @@ namespace ManagerNFSe.Tests
         /// </summary>
         private static List<string> Mensagens(long desde)
         {
-            return Novo("smtp.log", desde).Split(new[] { "---------- MESSAGE FOLLOWS ----------" }, StringSplitOptions.None).Skip(1)
+            return Novo(Smtp, desde).Split(new[] { "---------- MESSAGE FOLLOWS ----------" }, StringSplitOptions.None).Skip(1)
                 .Where(x => x.Contains("------------ END MESSAGE ------------"))
                 .Select(x => string.Join("\n", x.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 2).Select(l => l.Substring(2, l.Length - 3))))
                 .ToList();
@@ -104,7 +105,7 @@ namespace ManagerNFSe.Tests
             nota.NomeArquivoPdf = engine.ObterNomeArquivoPdf(nota);
             File.WriteAllText(nota.NomeArquivoPdf, "DANFSE " + numero);
 
-            var desde = Tamanho("smtp.log");
+            var desde = Tamanho(Smtp);
             EnvioEmail.EnviarEmail(config.ConfigImpressao.ConfigEmail, nota, config.ConfigSistema.NomeEmpresa, processador);
 
             var assunto = "Numero=20" + numero + "=20";
@@ -120,12 +121,12 @@ namespace ManagerNFSe.Tests
             File.WriteAllText(Path.Combine(config.ConfigImpressao.CaminhoArquivoExportacao, "101_" + chave + ".pdf"), "DANFSE");
             var pedido = Path.Combine(config.DiretoriosAplicacao.DirTemp, "101_MAI.xml");
             File.WriteAllText(pedido, "<Email><NumeroNota>101</NumeroNota><ChaveAcesso>" + chave + "</ChaveAcesso><EmailTomador>pedido" + numero + "@example.com</EmailTomador></Email>");
-            desde = Tamanho("smtp.log");
+            desde = Tamanho(Smtp);
             new EngineConsultaLote(processador).EnviarEmailIXVINIA50(new FileInfo(pedido));
             Tela.Esperar(() => Mensagens(desde).Any(x => x.Contains("To: pedido" + numero)));
             Assert.Equal(File.ReadAllBytes(nota.NomeArquivoXml), Anexo(Mensagens(desde).Single(x => x.Contains("To: pedido" + numero)), "text/xml"));
 
-            desde = Tamanho("smtp.log");
+            desde = Tamanho(Smtp);
             config.ConfigImpressao.ConfigEmail.EmailRemetente = "teste" + numero + "@demonstracao.example";
             var tela = new ucConfiguracao(new ConfigAplicacaoMasterDto());
             tela.Editar(config);
@@ -139,7 +140,7 @@ namespace ManagerNFSe.Tests
         {
             var config = Ambiente.Configuracao("User=SYSDBA");
             config.ConfigImpressao.ImpressaoLocal = false;
-            var desde = Tamanho("navegador.log");
+            var desde = Tamanho(Navegador);
 
             File.WriteAllText(Path.Combine(config.DiretoriosAplicacao.DirImpressao, "10_ABC123.xml"), Amostras.Nfse);
             Tela.Clicar(new ucImpressao(config), "btnImprimir");
@@ -148,8 +149,8 @@ namespace ManagerNFSe.Tests
             File.WriteAllText(Path.Combine(config.DiretoriosAplicacao.DirImpressao, "10_ABC123.xml"), Amostras.Nfse);
             Tela.Clicar(new ucImpressao(config), "btnImprimir");
 
-            Tela.Esperar(() => Novo("navegador.log", desde).Split('\n').Length == 3);
-            var links = Novo("navegador.log", desde).Split('\n');
+            Tela.Esperar(() => Novo(Navegador, desde).Split('\n').Length == 3);
+            var links = Novo(Navegador, desde).Split('\n');
             Assert.Contains("http://ribeiraopreto.ginfesh.com.br/birt/frameset?__report=nfe_ginfes.rptdesign&cdVerificacao=ABC123&numNota=345", links);
             Assert.Contains("http://sjc.ginfes.com.br/birt/frameset?__report=nfe_ginfes.rptdesign&cdVerificacao=ABC123&numNota=345", links);
             Assert.Empty(Directory.GetFiles(config.DiretoriosAplicacao.DirImpressao));
