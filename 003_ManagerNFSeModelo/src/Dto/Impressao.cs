@@ -82,6 +82,11 @@ namespace ManagerNFSe.Modelo.Dto
         [XmlRoot()]
         public class Email
         {
+            public Email()
+            {
+                CorpoEmail = string.Empty;
+            }
+
             [XmlElement()]
             public string ServidorSmtp { get; set; }
 

@@ -90,8 +90,9 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
 
                 String corpoEmail = String.Empty;
 
-                // An empty body falls back to a default text signed with the sender name.
-                if (String.IsNullOrEmpty(configEmail.CorpoEmail))
+                // An empty body falls back to a default text signed with the sender name. ToString
+                // throws if CorpoEmail is null.
+                if (configEmail.CorpoEmail.ToString() == String.Empty)
                 {
                     // corpo de email padrão
                     corpoEmail += String.Format("{0}{1}{2}{3}",
