@@ -378,9 +378,9 @@ namespace ManagerNFSe.Apresentacao
 			if (identificacaoRps != null)
 			{
 				idNFRow.Serie = TratarCampo(identificacaoRps.Element(XName.Get("Serie", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.Texto);
-				idNFRow.Tipo = TratarCampo(identificacaoRps.Element(XName.Get("Serie", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro);
+				idNFRow.Tipo = TratarCampo(identificacaoRps.Element(XName.Get("Tipo", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro);
 				idNFRow.NumeroRps = TratarCampo(identificacaoRps.Element(XName.Get("Numero", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro);
-				var naturezaOperacao = TratarCampo(identificacaoRps.Element(XName.Get("NaturezaOperacao", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro);
+				var naturezaOperacao = TratarCampo(nfse.Element(XName.Get("NaturezaOperacao", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro);
 				idNFRow.IdNaturezaOperacao = naturezaOperacao;
 				idNFRow.NaturezaOperacao = ObterNaturezaOperacao(naturezaOperacao);
 			}

@@ -158,8 +158,8 @@ namespace ManagerNFSe.Apresentacao.Controles
                 entidadeFinal = txtEntidadeFinal.Text;
 
                 // A text that does not parse leaves the date at DateTime.MinValue.
-                DateTime.TryParse(txtDataInicial.Text, out DateTime inicial);
-                DateTime.TryParse(txtDataFinal.Text, out DateTime final);
+                DateTime.TryParseExact(txtDataInicial.Text, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime inicial);
+                DateTime.TryParseExact(txtDataFinal.Text, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime final);
                 // Pushes the final date to 23:59:59 of the same day so invoices issued at any time
                 // on that day fall in range. A final date picked at midnight becomes 23:59:59 that
                 // day.
