@@ -16,6 +16,15 @@ namespace ManagerNFSe.Tests
     {
         public const string UrlGinfes = "http://127.0.0.1:8085/ServiceGinfesImpl";
 
+        /// <summary>
+        /// One test process runs many sessions of the program; a connection one of them leaves
+        /// waiting (a thread aborted in a call) must not hold up the next within the default two per host.
+        /// </summary>
+        static Ambiente()
+        {
+            System.Net.ServicePointManager.DefaultConnectionLimit = 50;
+        }
+
         public static string Raiz
         {
             get
@@ -26,25 +35,18 @@ namespace ManagerNFSe.Tests
             }
         }
 
-        private static Process ginfes;
+        private static bool servicos;
 
         /// <summary>
-        /// Starts the Ginfes stand-in (stubs/ginfes) unless one already answers on its port.
+        /// Starts the stand-ins the program talks to (scripts/servicos.sh), unless they answer already.
         /// </summary>
-        public static void GarantirGinfes()
+        public static void IniciarServicos()
         {
-            try
-            {
-                new System.Net.Sockets.TcpClient("127.0.0.1", 8085).Close();
-                return;
-            }
-            catch (System.Net.Sockets.SocketException)
-            {
-            }
-
-            ginfes = Process.Start(new ProcessStartInfo("python3", Path.Combine(Raiz, "stubs", "ginfes", "ginfes_stub.py") + " --port 8085") { UseShellExecute = false, RedirectStandardOutput = true });
-            ginfes.StandardOutput.ReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => ginfes.Kill();
+            if (servicos) return;
+            var processo = Process.Start(new ProcessStartInfo("bash", Path.Combine(Raiz, "scripts", "servicos.sh")) { UseShellExecute = false });
+            processo.WaitForExit();
+            Assert.Equal(0, processo.ExitCode);
+            servicos = true;
         }
 
         /// <summary>

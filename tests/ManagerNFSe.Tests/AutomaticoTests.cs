@@ -25,7 +25,7 @@ namespace ManagerNFSe.Tests
 
         public AutomaticoTests()
         {
-            Ambiente.GarantirGinfes();
+            Ambiente.IniciarServicos();
             Tela.Iniciar();
             _config.ConfigSistema.Tipo = Sistema.TipoSistema.RsNet;
             _config.ConfigSistema.TempoRespostaRSNET = 1;

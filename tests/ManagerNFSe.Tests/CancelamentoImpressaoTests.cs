@@ -36,12 +36,14 @@ namespace ManagerNFSe.Tests
         /// Sends invoice 103 to the stand-in as Envio does and receives its NFS-e as Consulta does
         /// (filed for treatment and for printing).
         /// </summary>
-        private void EnviarNota103(IProcessadorRps processador)
+        private int EnviarNota103(IProcessadorRps processador)
         {
-            Ambiente.GarantirGinfes();
+            Ambiente.IniciarServicos();
             Ambiente.NumerarRpsAoAcaso(_config);
             processador.NotasDtoParaGeracao = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 0, 0).Where(x => x.NumeroNota == 103).ToList();
-            processador.SalvarLoteParaEnvio(processador.ObtemLoteRPS());
+            var lote = processador.ObtemLoteRPS();
+            processador.SalvarLoteParaEnvio(lote);
+            var rps = lote.ObterNumeroNota();
 
             var envio = new EngineEnvioLote(processador);
             var enviado = new ManualResetEvent(false);
@@ -49,8 +51,9 @@ namespace ManagerNFSe.Tests
             envio.IniciaMonitoramento();
             Assert.True(enviado.WaitOne(60000));
 
-            var protocolo = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, "103_RET.xml"))).NumeroProtocolo;
-            Assert.True(new EngineConsultaLote(processador).ConsultarLote("103", protocolo));
+            var protocolo = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, rps + "_RET.xml"))).NumeroProtocolo;
+            Assert.True(new EngineConsultaLote(processador).ConsultarLote(rps.ToString(), protocolo));
+            return rps;
         }
 
         private static int StatusNFe(int codControle)
@@ -62,8 +65,8 @@ namespace ManagerNFSe.Tests
         public void CancelamentoListaConsultaECancelaANotaNaGinfes()
         {
             var processador = Registry.ObterProcessador(_config);
-            EnviarNota103(processador);
-            Assert.True(processador.TratarNota(UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, "103_TRAT.xml")))));
+            var rps = EnviarNota103(processador);
+            Assert.True(processador.TratarNota(UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, rps + "_TRAT.xml")))));
 
             var tela = new ucCancelamento(processador);
             using (Tela.Mostrar(tela))

@@ -31,7 +31,7 @@ namespace ManagerNFSe.Tests
 
         public ConsultaTratamentoTests()
         {
-            Ambiente.GarantirGinfes();
+            Ambiente.IniciarServicos();
             Ambiente.NumerarRpsAoAcaso(_config);
             Tela.Iniciar();
         }
@@ -49,7 +49,7 @@ namespace ManagerNFSe.Tests
             using (Tela.Mostrar(tela))
             {
                 var nota = (EstruturaArquivoDto)Tela.Campo<GridView>(tela, "gvNotas").GetRow(0);
-                Assert.Equal(new[] { "103" }, ((List<EstruturaArquivoDto>)Tela.Campo<GridControl>(tela, "gridNotas").DataSource).Select(x => x.Numero));
+                Assert.Equal(new[] { enviado.Numero }, ((List<EstruturaArquivoDto>)Tela.Campo<GridControl>(tela, "gridNotas").DataSource).Select(x => x.Numero));
                 Assert.Equal(enviado.NumeroProtocolo, nota.NumeroProtocolo);
 
                 Tela.Clicar(tela, "btnConsultarSituacao");
@@ -71,31 +71,32 @@ namespace ManagerNFSe.Tests
             {
                 menu.Show();
                 Application.DoEvents();
-                Enviar(103);
+                var enviado = Enviar(103);
                 var painel = Tela.Campo<PanelControl>(menu, "panelVisualizador");
                 Tela.Campo<Control>(menu, "navBarControl1").Controls.OfType<Button>().Single(x => x.Text == "Consultar Situação").PerformClick();
                 var consulta = painel.Controls.OfType<ucConsulta>().Single();
 
                 DuploClique(Tela.Campo<GridControl>(consulta, "gridNotas"), 0);
                 var arquivos = ((DataTable)Tela.Campo<GridControl>(consulta, "gridArquivos").DataSource).Rows.Cast<DataRow>().ToList();
-                Assert.Contains(arquivos, x => (string)x["Arquivo"] == "103_RET.xml" && (string)x["Titulo"] == "RET" && (string)x["Diretorio"] == _config.DiretoriosAplicacao.DirRetorno);
+                Assert.Contains(arquivos, x => (string)x["Arquivo"] == enviado.Numero + "_RET.xml" && (string)x["Titulo"] == "RET" && (string)x["Diretorio"] == _config.DiretoriosAplicacao.DirRetorno);
 
                 Tela.Clicar(consulta, "btnConsultarLote");
 
                 Assert.Contains(Tela.Dialogos, x => x.StartsWith("Notas processadas com sucesso."));
-                var tratamento = Ler(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, "103_TRAT.xml"));
+                var tratamento = Ler(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, enviado.Numero + "_TRAT.xml"));
                 Assert.Equal(StatusNota.Autorizada, tratamento.Status);
                 var nfse = LayoutGinfes.ObterDadosNota(tratamento.XmlRetorno, tratamento.NumeroProtocolo);
-                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirImpressao, $"103_{nfse.ChaveAcesso}.xml")));
+                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirImpressao, $"{enviado.Numero}_{nfse.ChaveAcesso}.xml")));
                 var telaTratamento = painel.Controls.OfType<ucTratamento>().Single();
-                Assert.Equal(new[] { "103" }, ((List<EstruturaArquivoDto>)Tela.Campo<GridControl>(telaTratamento, "gridNotas").DataSource).Select(x => x.Numero));
+                Assert.Equal(new[] { enviado.Numero }, ((List<EstruturaArquivoDto>)Tela.Campo<GridControl>(telaTratamento, "gridNotas").DataSource).Select(x => x.Numero));
             }
         }
 
         [Fact]
         public void TratamentoGravaANotaNaBaseFazBackupELimpaOsArquivos()
         {
-            var nfse = Receber(Enviar(103));
+            var enviado = Enviar(103);
+            var nfse = Receber(enviado);
             var tela = new ucTratamento(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
             {
@@ -105,10 +106,10 @@ namespace ManagerNFSe.Tests
                 Assert.Equal(2, Convert.ToInt32(Campo("StatusNFe")));
                 Assert.Equal(nfse.NumeroNotaServico, Convert.ToInt32(Campo("CampoChaveNFe")));
                 Assert.Contains($"<tipos:Numero>{nfse.NumeroNotaServico}</tipos:Numero>", Convert.ToString(Executor.GetDataTable("select ArquivoXMLNFe from NotaFiscalEletronica where CodControle = 1003").Rows[0][0]));
-                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirBackup, $"103_{nfse.ChaveAcesso}.xml")));
+                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirBackup, $"{enviado.Numero}_{nfse.ChaveAcesso}.xml")));
                 Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirTratamento));
-                Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirRetorno, "103_*"));
-                Assert.Single(Directory.GetFiles(_config.DiretoriosAplicacao.DirImpressao, "103_*"));
+                Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirRetorno, enviado.Numero + "_*"));
+                Assert.Single(Directory.GetFiles(_config.DiretoriosAplicacao.DirImpressao, enviado.Numero + "_*"));
                 Assert.Equal(100, Tela.Campo<ProgressBarControl>(tela, "pgTratamento").EditValue);
                 Assert.Empty((List<EstruturaArquivoDto>)Tela.Campo<GridControl>(tela, "gridNotas").DataSource);
             }
@@ -124,54 +125,61 @@ namespace ManagerNFSe.Tests
         {
             var processador = Registry.ObterProcessador(_config);
             var sequencia = processador.ObterSequenciaRps();
-            Enviar(103);
-            processador.AtualizarSequenciaRps(sequencia);
-            Enviar(104);
+            var enviado = Enviar(103);
 
             var tela = new ucConsulta(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
             {
-                var notas = (List<EstruturaArquivoDto>)Tela.Campo<GridControl>(tela, "gridNotas").DataSource;
-                var gvNotas = Tela.Campo<GridView>(tela, "gvNotas");
+                var nota = (EstruturaArquivoDto)Tela.Campo<GridView>(tela, "gvNotas").GetRow(0);
                 var receber = Tela.Campo<SimpleButton>(tela, "btnConsultarLote");
 
                 // Receber starts disabled, as the Designer leaves it, so that the query is seen to enable it.
-                gvNotas.FocusedRowHandle = notas.FindIndex(x => x.Numero == "103");
                 receber.Enabled = false;
                 Tela.Clicar(tela, "btnConsultarSituacao");
-                Assert.Equal(StatusNota.EnviadaProcessamento, notas.Single(x => x.Numero == "103").Status);
+                Assert.Equal(StatusNota.EnviadaProcessamento, nota.Status);
                 Assert.True(receber.Enabled);
+            }
 
-                gvNotas.FocusedRowHandle = notas.FindIndex(x => x.Numero == "104");
+            // 104 goes out under the same RPS number, which the stand-in has issued already.
+            processador.AtualizarSequenciaRps(sequencia);
+            Enviar(104);
+
+            tela = new ucConsulta(Registry.ObterProcessador(_config));
+            using (Tela.Mostrar(tela))
+            {
+                var nota = (EstruturaArquivoDto)Tela.Campo<GridView>(tela, "gvNotas").GetRow(0);
+                var receber = Tela.Campo<SimpleButton>(tela, "btnConsultarLote");
+
                 receber.Enabled = false;
                 Tela.Clicar(tela, "btnConsultarSituacao");
-                Assert.Equal(StatusNota.ProcessadaComErro, notas.Single(x => x.Numero == "104").Status);
+                Assert.Equal(StatusNota.ProcessadaComErro, nota.Status);
                 Assert.Contains(Tela.Dialogos, x => x.EndsWith("Status: ProcessadoComErro"));
                 Assert.True(receber.Enabled);
 
                 Tela.Clicar(tela, "btnConsultarLote");
                 Assert.Equal("FormRetornos", Tela.Dialogos.Last());
-                Assert.Contains("E10 RPS já informado.", new FormRetornos("104", _config).Retornos);
-                Assert.False(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, "104_TRAT.xml")));
+                Assert.Contains("E10 RPS já informado.", new FormRetornos(enviado.Numero, _config).Retornos);
+                Assert.False(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, enviado.Numero + "_TRAT.xml")));
             }
         }
 
         [Fact]
         public void TratamentoRecusaNotaDivergenteEMantemOsArquivos()
         {
-            Receber(Enviar(103));
+            var enviado = Enviar(103);
+            Receber(enviado);
             Assert.Equal(1, Executor.ExecuteNonQuery("update NotasFiscais set ValorTotalNota = ValorTotalNota + 1 where CodControle = @p1", new Dictionary<string, object> { { "@p1", 1003 } }));
             var tela = new ucTratamento(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
             {
                 Tela.Clicar(tela, "btnTratarNotas");
-                Tela.Esperar(() => Tela.Dialogos.Any(x => x.StartsWith("RPS Nr: 103 não confere com o Sistema.")));
+                Tela.Esperar(() => Tela.Dialogos.Any(x => x.StartsWith($"RPS Nr: {enviado.Numero} não confere com o Sistema.")));
 
                 Assert.Contains(Tela.Dialogos, x => x.Contains("Dados da nota fiscal no sistema:"));
                 Assert.DoesNotContain("Nota(s) fiscai(s) tratadas com sucesso", Tela.Dialogos);
                 Assert.Equal(1, Convert.ToInt32(Campo("StatusNFe")));
-                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, "103_TRAT.xml")));
-                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, "103_RET.xml")));
+                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirTratamento, enviado.Numero + "_TRAT.xml")));
+                Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, enviado.Numero + "_RET.xml")));
                 Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirBackup));
             }
         }
@@ -184,14 +192,15 @@ namespace ManagerNFSe.Tests
         {
             var processador = Registry.ObterProcessador(_config);
             processador.NotasDtoParaGeracao = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 0, 0).Where(x => x.NumeroNota == numero).ToList();
-            processador.SalvarLoteParaEnvio(processador.ObtemLoteRPS());
+            var lote = processador.ObtemLoteRPS();
+            processador.SalvarLoteParaEnvio(lote);
 
             var engine = new EngineEnvioLote(processador);
             var enviado = new ManualResetEvent(false);
             engine.OnEnvioCompleted += () => enviado.Set();
             engine.IniciaMonitoramento();
             Assert.True(enviado.WaitOne(60000));
-            return Ler(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, numero + "_RET.xml"));
+            return Ler(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, lote.ObterNumeroNota() + "_RET.xml"));
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace ManagerNFSe.Tests
         public EnvioTests()
         {
             Tela.Iniciar();
-            Ambiente.GarantirGinfes();
+            Ambiente.IniciarServicos();
             Ambiente.NumerarRpsAoAcaso(_config);
 
             var master = new ConfigAplicacaoMasterDto { ConfiguracaoEmpresaAtual = _config.EmpresaAtual };
@@ -126,19 +126,20 @@ namespace ManagerNFSe.Tests
             Selecionar(tela, 103);
             Tela.Clicar(tela, "btnEnviar");
 
-            var retorno = Retorno("103_RET.xml");
-            Tela.Esperar(() => Janela is ucConsulta && File.Exists(retorno));
+            Tela.Esperar(() => Janela is ucConsulta);
+            var rps = Convert.ToInt32(Coluna("SequenciaLoteNFe", 103));
+            var retorno = Retorno(rps + "_RET.xml");
+            Tela.Esperar(() => File.Exists(retorno));
             Assert.Equal(new[] { "Notas geradas com sucesso" }, Tela.Dialogos);
 
             var protocolo = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(retorno));
             Assert.Equal(StatusNota.EnviadaProcessamento, protocolo.Status);
             Assert.False(string.IsNullOrEmpty(protocolo.NumeroProtocolo));
-            var enviado = File.ReadAllText(Retorno("103_ENV.Xml"));
+            var enviado = File.ReadAllText(Retorno(rps + "_ENV.Xml"));
             Assert.Contains("Signature", enviado);
             Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirEnvio));
 
             Assert.Equal(1, Convert.ToInt32(Coluna("StatusNFe", 103)));
-            var rps = Convert.ToInt32(Coluna("SequenciaLoteNFe", 103));
             Assert.Equal(rps.ToString(), new ManagerNFSe.Modelo.Entidades.LayoutGinfes().ObterNumeroNota(enviado));
         }
 
@@ -238,7 +239,7 @@ namespace ManagerNFSe.Tests
             Tela.Clicar(tela, "btnEnviar");
             Tela.Esperar(() => Janela is ucConsulta);
 
-            var erro = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Retorno("102_ERRO.xml")));
+            var erro = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Retorno(Coluna("SequenciaLoteNFe", 102) + "_ERRO.xml")));
             Assert.Contains("tsCep", erro.Mensagem);
             Assert.Contains("<tipos:Cep>123456789</tipos:Cep>", erro.XmlRetorno);
             Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirEnvio));

@@ -35,9 +35,7 @@ namespace ManagerNFSe.Tests
         {
             Tela.Iniciar();
             if (servicos) return;
-            var processo = Process.Start(new ProcessStartInfo("bash", Path.Combine(Ambiente.Raiz, "scripts", "servicos.sh")) { UseShellExecute = false });
-            processo.WaitForExit();
-            Assert.Equal(0, processo.ExitCode);
+            Ambiente.IniciarServicos();
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Ambiente.Raiz, "stubs", "navegador") + ":" + Environment.GetEnvironmentVariable("PATH"));
             servicos = true;
         }

@@ -19,7 +19,7 @@ namespace ManagerNFSe.Tests
 
         public GinfesTests()
         {
-            Ambiente.GarantirGinfes();
+            Ambiente.IniciarServicos();
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace ManagerNFSe.Tests
             var rps = Convert.ToInt32(Campo("SequenciaLoteNFe", nota.CodControle));
             Assert.True(rps > 0);
             processador.SalvarLoteParaEnvio(lote);
-            Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirEnvio, "103_ENV.Xml")));
+            Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirEnvio, rps + "_ENV.Xml")));
 
             string validacao = null;
             processador.OnValidacao += mensagem => validacao = mensagem;

@@ -65,11 +65,11 @@ namespace ManagerNFSe.Modelo.Entidades
         }
 
         /// <summary>
-        /// The number of the first RPS of the batch.
+        /// The number of the first RPS of the batch (as the RPS mode numbers it), which names its files.
         /// </summary>
         public int ObterNumeroNota()
         {
-            return NotasServico[0].NumeroNota;
+            return NotasServico[0].NumeroRps;
         }
 
         public class NotaServico
