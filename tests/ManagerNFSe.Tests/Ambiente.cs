@@ -17,12 +17,15 @@ namespace ManagerNFSe.Tests
         public const string UrlGinfes = "http://127.0.0.1:8085/ServiceGinfesImpl";
 
         /// <summary>
-        /// One test process runs many sessions of the program; a connection one of them leaves
-        /// waiting (a thread aborted in a call) must not hold up the next within the default two per host.
+        /// One test process runs many sessions of the program on xunit's pool threads. A pool thread
+        /// that once created a control keeps WinForms' synchronization context, on which mono's web
+        /// requests would wait for a message loop that the blocked call itself holds; and the
+        /// screens' timers (the automatic printing loop) keep pool threads asleep.
         /// </summary>
         static Ambiente()
         {
-            System.Net.ServicePointManager.DefaultConnectionLimit = 50;
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
+            System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
         }
 
         public static string Raiz

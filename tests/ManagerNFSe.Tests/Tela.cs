@@ -20,6 +20,11 @@ namespace ManagerNFSe.Tests
 
         public static DialogResult Resposta = DialogResult.OK;
 
+        static Tela()
+        {
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+        }
+
         public static void Iniciar()
         {
             Dialogos.Clear();
