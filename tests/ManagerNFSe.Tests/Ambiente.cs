@@ -75,6 +75,17 @@ namespace ManagerNFSe.Tests
             Assert.True(ManagerNFSe.Repositorio.Registry.ObterProcessador(config).AtualizarSequenciaRps(new Random().Next(1000, 900000)));
         }
 
+        /// <summary>
+        /// The companies' configuration file content, the first company being the current one.
+        /// </summary>
+        public static ConfigAplicacaoMasterDto Master(params ConfigAplicacaoDto[] configuracoes)
+        {
+            var master = new ConfigAplicacaoMasterDto();
+            master.ConfiguracoesEmpresa.AddRange(configuracoes);
+            master.ConfiguracaoEmpresaAtual = configuracoes[0].EmpresaAtual;
+            return master;
+        }
+
         public static ConfigAplicacaoDto Configuracao(string conexao)
         {
             var pasta = Path.Combine(Path.GetTempPath(), "managernfse-" + Guid.NewGuid().ToString("N"));

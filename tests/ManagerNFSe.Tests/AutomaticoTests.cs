@@ -79,10 +79,7 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void MenuRsNetEnviaLoteSoltoEmTempEResponde_CON()
         {
-            var master = new ConfigAplicacaoMasterDto();
-            master.ConfiguracoesEmpresa.Add(_config);
-            master.ConfiguracaoEmpresaAtual = _config.EmpresaAtual;
-            ucConfiguracao.SalvarConfiguracao(master);
+            ucConfiguracao.SalvarConfiguracao(Ambiente.Master(_config));
 
             using (var menu = new FormMenu())
             {

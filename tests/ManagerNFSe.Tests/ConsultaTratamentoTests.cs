@@ -63,9 +63,7 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void ReceberNotaEnviadaArquivaParaTratamentoEImpressaoEAbreOTratamento()
         {
-            var master = new ConfigAplicacaoMasterDto { ConfiguracaoEmpresaAtual = _config.EmpresaAtual };
-            master.ConfiguracoesEmpresa.Add(_config);
-            ucConfiguracao.SalvarConfiguracao(master);
+            ucConfiguracao.SalvarConfiguracao(Ambiente.Master(_config));
 
             using (var menu = new FormMenu())
             {

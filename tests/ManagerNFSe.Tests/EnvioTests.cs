@@ -33,9 +33,7 @@ namespace ManagerNFSe.Tests
             Ambiente.IniciarServicos();
             Ambiente.NumerarRpsAoAcaso(_config);
 
-            var master = new ConfigAplicacaoMasterDto { ConfiguracaoEmpresaAtual = _config.EmpresaAtual };
-            master.ConfiguracoesEmpresa.Add(_config);
-            ucConfiguracao.SalvarConfiguracao(master);
+            ucConfiguracao.SalvarConfiguracao(Ambiente.Master(_config));
             _menu = new FormMenu();
             _menu.Show();
             Application.DoEvents();

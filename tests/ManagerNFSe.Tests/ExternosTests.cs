@@ -216,11 +216,7 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void MinimizarEscondeBandejaRestauraComBalaoEFecharFecha()
         {
-            var master = new ConfigAplicacaoMasterDto();
-            var config = Ambiente.Configuracao("User=SYSDBA");
-            master.ConfiguracoesEmpresa.Add(config);
-            master.ConfiguracaoEmpresaAtual = config.EmpresaAtual;
-            ucConfiguracao.SalvarConfiguracao(master);
+            ucConfiguracao.SalvarConfiguracao(Ambiente.Master(Ambiente.Configuracao("User=SYSDBA")));
             // Minimising needs a window manager (EWMH), as on a desktop.
             var pronto = Path.Combine(Path.GetTempPath(), "openbox-" + Guid.NewGuid().ToString("N"));
             var gerenciador = Process.Start(new ProcessStartInfo("openbox", "--startup \"touch " + pronto + "\"") { UseShellExecute = false });

@@ -27,18 +27,10 @@ namespace ManagerNFSe.Tests
             File.Delete(Arquivo);
         }
 
-        private static ConfigAplicacaoMasterDto Master(params ConfigAplicacaoDto[] configuracoes)
-        {
-            var master = new ConfigAplicacaoMasterDto();
-            master.ConfiguracoesEmpresa.AddRange(configuracoes);
-            master.ConfiguracaoEmpresaAtual = configuracoes[0].EmpresaAtual;
-            return master;
-        }
-
         [Fact]
         public void MenuMostraAConfiguracaoAtualNaBarraDeStatus()
         {
-            ucConfiguracao.SalvarConfiguracao(Master(Ambiente.Configuracao("User=SYSDBA")));
+            ucConfiguracao.SalvarConfiguracao(Ambiente.Master(Ambiente.Configuracao("User=SYSDBA")));
 
             using (var menu = new FormMenu())
             {
@@ -71,7 +63,7 @@ namespace ManagerNFSe.Tests
         public void ConfiguracaoAdicionaRemoveEGravaEmpresas()
         {
             var primeira = Ambiente.Configuracao("User=SYSDBA;Password=segredo");
-            var tela = new ucConfiguracao(Master(primeira));
+            var tela = new ucConfiguracao(Ambiente.Master(primeira));
             var salvas = 0;
             tela.OnSalvarCompleted += () => salvas++;
 
