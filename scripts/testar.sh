@@ -6,7 +6,7 @@ raiz=$(cd "$(dirname "$0")/.." && pwd)
 cd "$raiz"
 bash scripts/instalar.sh
 bash scripts/certificado.sh
-export MANAGERNFSE_DB=$(bash scripts/firebird.sh | tail -n 1)
+MANTER=1 bash scripts/firebird.sh >/dev/null
 bash scripts/servicos.sh
 export PATH="$raiz/stubs/navegador:$PATH"
 export MONO_IOMAP=all
