@@ -1,7 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using ManagerNFSe.Modelo.Dto;
+using ManagerNFSe.Repositorio;
+using ManagerNFSe.Repositorio.Engine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -72,7 +76,7 @@ namespace ManagerNFSe.Tests
         /// </summary>
         public static void NumerarRpsAoAcaso(ConfigAplicacaoDto config)
         {
-            Assert.True(ManagerNFSe.Repositorio.Registry.ObterProcessador(config).AtualizarSequenciaRps(new Random().Next(1000, 900000)));
+            Assert.True(Registry.ObterProcessador(config).AtualizarSequenciaRps(new Random().Next(1000, 900000)));
         }
 
         /// <summary>
@@ -84,6 +88,25 @@ namespace ManagerNFSe.Tests
             master.ConfiguracoesEmpresa.AddRange(configuracoes);
             master.ConfiguracaoEmpresaAtual = configuracoes[0].EmpresaAtual;
             return master;
+        }
+
+        /// <summary>
+        /// Sends the pending invoice as Envio does, without its screen: the RPS batch from the
+        /// database saved in DirEnvio and sent by EngineEnvioLote; returns the reply it files.
+        /// </summary>
+        public static EstruturaArquivoDto EnviarPendente(ConfigAplicacaoDto config, int numero)
+        {
+            var processador = Registry.ObterProcessador(config);
+            processador.NotasDtoParaGeracao = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 0, 0).Where(x => x.NumeroNota == numero).ToList();
+            var lote = processador.ObtemLoteRPS();
+            processador.SalvarLoteParaEnvio(lote);
+
+            var engine = new EngineEnvioLote(processador);
+            var enviado = new ManualResetEvent(false);
+            engine.OnEnvioCompleted += () => enviado.Set();
+            engine.IniciaMonitoramento();
+            Assert.True(enviado.WaitOne(60000));
+            return UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(config.DiretoriosAplicacao.DirRetorno, lote.ObterNumeroNota() + "_RET.xml")));
         }
 
         public static ConfigAplicacaoDto Configuracao(string conexao)

@@ -40,20 +40,9 @@ namespace ManagerNFSe.Tests
         {
             Ambiente.IniciarServicos();
             Ambiente.NumerarRpsAoAcaso(_config);
-            processador.NotasDtoParaGeracao = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 0, 0).Where(x => x.NumeroNota == 103).ToList();
-            var lote = processador.ObtemLoteRPS();
-            processador.SalvarLoteParaEnvio(lote);
-            var rps = lote.ObterNumeroNota();
-
-            var envio = new EngineEnvioLote(processador);
-            var enviado = new ManualResetEvent(false);
-            envio.OnEnvioCompleted += () => enviado.Set();
-            envio.IniciaMonitoramento();
-            Assert.True(enviado.WaitOne(60000));
-
-            var protocolo = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, rps + "_RET.xml"))).NumeroProtocolo;
-            Assert.True(new EngineConsultaLote(processador).ConsultarLote(rps.ToString(), protocolo));
-            return rps;
+            var enviado = Ambiente.EnviarPendente(_config, 103);
+            Assert.True(new EngineConsultaLote(processador).ConsultarLote(enviado.Numero, enviado.NumeroProtocolo));
+            return int.Parse(enviado.Numero);
         }
 
         private static int StatusNFe(int codControle)

@@ -44,7 +44,7 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void ConsultaListaORetornoEConsultaASituacaoDoLote()
         {
-            var enviado = Enviar(103);
+            var enviado = Ambiente.EnviarPendente(_config, 103);
             var tela = new ucConsulta(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
             {
@@ -69,7 +69,7 @@ namespace ManagerNFSe.Tests
             {
                 menu.Show();
                 Application.DoEvents();
-                var enviado = Enviar(103);
+                var enviado = Ambiente.EnviarPendente(_config, 103);
                 var painel = Tela.Campo<PanelControl>(menu, "panelVisualizador");
                 Tela.Campo<Control>(menu, "navBarControl1").Controls.OfType<Button>().Single(x => x.Text == "Consultar Situação").PerformClick();
                 var consulta = painel.Controls.OfType<ucConsulta>().Single();
@@ -93,7 +93,7 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void TratamentoGravaANotaNaBaseFazBackupELimpaOsArquivos()
         {
-            var enviado = Enviar(103);
+            var enviado = Ambiente.EnviarPendente(_config, 103);
             var nfse = Receber(enviado);
             var tela = new ucTratamento(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
@@ -123,7 +123,7 @@ namespace ManagerNFSe.Tests
         {
             var processador = Registry.ObterProcessador(_config);
             var sequencia = processador.ObterSequenciaRps();
-            var enviado = Enviar(103);
+            var enviado = Ambiente.EnviarPendente(_config, 103);
 
             var tela = new ucConsulta(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
@@ -140,7 +140,7 @@ namespace ManagerNFSe.Tests
 
             // 104 goes out under the same RPS number, which the stand-in has issued already.
             processador.AtualizarSequenciaRps(sequencia);
-            Enviar(104);
+            Ambiente.EnviarPendente(_config, 104);
 
             tela = new ucConsulta(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
@@ -164,7 +164,7 @@ namespace ManagerNFSe.Tests
         [Fact]
         public void TratamentoRecusaNotaDivergenteEMantemOsArquivos()
         {
-            var enviado = Enviar(103);
+            var enviado = Ambiente.EnviarPendente(_config, 103);
             Receber(enviado);
             Assert.Equal(1, Executor.ExecuteNonQuery("update NotasFiscais set ValorTotalNota = ValorTotalNota + 1 where CodControle = @p1", new Dictionary<string, object> { { "@p1", 1003 } }));
             var tela = new ucTratamento(Registry.ObterProcessador(_config));
@@ -180,25 +180,6 @@ namespace ManagerNFSe.Tests
                 Assert.True(File.Exists(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, enviado.Numero + "_RET.xml")));
                 Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirBackup));
             }
-        }
-
-        /// <summary>
-        /// Sends the pending invoice as Envio does, without its screen: the RPS batch from the
-        /// database saved in DirEnvio and sent by EngineEnvioLote; returns the reply it files.
-        /// </summary>
-        private EstruturaArquivoDto Enviar(int numero)
-        {
-            var processador = Registry.ObterProcessador(_config);
-            processador.NotasDtoParaGeracao = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 0, 0).Where(x => x.NumeroNota == numero).ToList();
-            var lote = processador.ObtemLoteRPS();
-            processador.SalvarLoteParaEnvio(lote);
-
-            var engine = new EngineEnvioLote(processador);
-            var enviado = new ManualResetEvent(false);
-            engine.OnEnvioCompleted += () => enviado.Set();
-            engine.IniciaMonitoramento();
-            Assert.True(enviado.WaitOne(60000));
-            return Ler(Path.Combine(_config.DiretoriosAplicacao.DirRetorno, lote.ObterNumeroNota() + "_RET.xml"));
         }
 
         /// <summary>
