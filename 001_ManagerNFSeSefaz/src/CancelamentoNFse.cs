@@ -13,6 +13,7 @@ namespace ManagerNFSe.Sefaz
 
         public CancelamentoNFse()
         {
+            CancelamentoNota = new T();
         }
 
         public CancelamentoNFse(string cnpj, string inscricaoMunicipal, X509Certificate2 certificado, string urlWebService, int timeout)

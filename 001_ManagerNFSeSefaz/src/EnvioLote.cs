@@ -27,7 +27,9 @@ namespace ManagerNFSe.Sefaz
         public RetornoEnvioLoteRpsDto EnviarLoteRps(string numeroNota, string XMLLote)
         {
             var EnvioLoteRpsDto = EnvioLoteRps;
-            return EnvioLoteRpsDto.EnviarLoteRps(numeroNota, XMLLote);
+            var retorno = EnvioLoteRpsDto.EnviarLoteRps(numeroNota, XMLLote);
+            xmlRetornoServico = retorno.XmlRetorno;
+            return retorno;
         }
 
         /// <summary>
@@ -50,10 +52,10 @@ namespace ManagerNFSe.Sefaz
             };
 
             // Codigo, Mensagem and Correcao are read in the tipos namespace. ListaMensagemRetorno
-            // itself is matched without a namespace.
-            if (documento.Element("ListaMensagemRetorno") != null)
+            // itself is in the reply namespace, as the protocol is.
+            if (documento.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_enviar_lote_rps_resposta_v03.xsd")) != null)
             {
-                var listaMensagemRetorno = documento.Element("ListaMensagemRetorno")
+                var listaMensagemRetorno = documento.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_enviar_lote_rps_resposta_v03.xsd"))
                 .Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
 
                 if (listaMensagemRetorno != null)
@@ -67,7 +69,7 @@ namespace ManagerNFSe.Sefaz
                         retorno.MensagemRetorno += string.Format(" {0}",
                                                                  mensagem.Element(XName.Get("Mensagem", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
                         retorno.MensagemRetorno += string.Format(" {0} ",
-                                                                 mensagem.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
+                                                                 mensagem.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd"))?.Value);
 
                     }
                 }

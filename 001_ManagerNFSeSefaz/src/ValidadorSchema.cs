@@ -95,6 +95,7 @@ namespace ManagerNFSe.Sefaz
                 {
                     foreach (var ListaSchema in ListaSchemas)
                     {
+                        ListaSchema.Key.Position = 0;
                         var schemaReader = new XmlTextReader(ListaSchema.Key);
 
                         // adicionado o namespace e o arquivo que será utilizado na validação

@@ -14,8 +14,8 @@
 # Reply: <{Op}Response xmlns="http://webservice.ws.nfs.positivo.com.br/"><{Op}Result>escaped XML
 # (the generated client in 001_ManagerNFSeSefaz/src/Ginfes/WebService/Reference.cs has no
 # XmlElement on the return value, so the result element is "{Op}Result" in the binding namespace).
-# Error lists are <ListaMensagemRetorno> WITHOUT namespace holding tipos_v03 MensagemRetorno
-# {Codigo, Mensagem, Correcao}: that is what every reply parser of the Sefaz project looks up.
+# Error lists are <ListaMensagemRetorno> in the reply's namespace holding tipos_v03 MensagemRetorno
+# {Codigo, Mensagem, Correcao}, as the real service answers.
 import argparse
 import json
 import os
@@ -142,9 +142,9 @@ def erro(codigo, detalhe=""):
     msg, correcao = ERROS[codigo]
     return [codigo, ("%s %s" % (msg, detalhe)).strip(), correcao]
 
-def lista_erros(erros):
-    return E(None, "ListaMensagemRetorno", *[T("MensagemRetorno", T("Codigo", c), T("Mensagem", m), T("Correcao", k))
-                                             for c, m, k in erros])
+def lista_erros(op, erros):
+    return E(NS_RESP[op], "ListaMensagemRetorno", *[T("MensagemRetorno", T("Codigo", c), T("Mensagem", m), T("Correcao", k))
+                                                    for c, m, k in erros])
 
 def abrir(msg, raiz_esperada, cabecalho=None):
     """Parses a request message: (document, []) or (None, [E160 error])."""
@@ -321,7 +321,7 @@ def recepcionar_lote(msg, cab):
     if not erros and not assinado(doc):
         erros = [erro("E157")]
     if erros:
-        return resposta(op, "EnviarLoteRpsResposta", [lista_erros(erros)])
+        return resposta(op, "EnviarLoteRpsResposta", [lista_erros(op, erros)])
     ESTADO["protocolo"] += 1
     protocolo = str(ESTADO["protocolo"])
     R = NS_RESP[op]
@@ -348,7 +348,7 @@ def consultar_situacao(msg, cab):
     doc, erros = abrir(msg, "ConsultarSituacaoLoteRpsEnvio", cab)
     lote, erros = (None, erros) if erros else achar_lote(doc)
     if erros:
-        return resposta(op, "ConsultarSituacaoLoteRpsResposta", [lista_erros(erros)])
+        return resposta(op, "ConsultarSituacaoLoteRpsResposta", [lista_erros(op, erros)])
     R = NS_RESP[op]
     return resposta(op, "ConsultarSituacaoLoteRpsResposta",
                     [E(R, "NumeroLote", lote["numero_lote"]), E(R, "Situacao", lote["situacao"])])
@@ -362,7 +362,7 @@ def consultar_lote(msg, cab):
     if not erros and lote["situacao"] == 3:
         erros = lote["mensagens"]
     if erros:
-        return resposta(op, "ConsultarLoteRpsResposta", [lista_erros(erros)])
+        return resposta(op, "ConsultarLoteRpsResposta", [lista_erros(op, erros)])
     R = NS_RESP[op]
     return resposta(op, "ConsultarLoteRpsResposta",
                     [E(R, "ListaNfse", *[comp_nfse(ESTADO["nfse"][k], R) for k in lote["nfse"]])])
@@ -382,7 +382,7 @@ def consultar_por_rps(msg, cab):
             if nf is None:
                 erros = [erro("E4", "RPS %s série %s tipo %s." % (numero, texto(ident, "Serie"), texto(ident, "Tipo")))]
     if erros:
-        return resposta(op, "ConsultarNfseRpsResposta", [lista_erros(erros)])
+        return resposta(op, "ConsultarNfseRpsResposta", [lista_erros(op, erros)])
     return resposta(op, "ConsultarNfseRpsResposta", [comp_nfse(nf, NS_RESP[op])])
 
 def consultar_nfse(msg, cab):
@@ -406,7 +406,7 @@ def consultar_nfse(msg, cab):
         if not erros and not achadas:
             erros = [erro("E11", "Número '%s'%s." % (numero, ", período informado" if periodo is not None else ""))]
     if erros:
-        return resposta(op, "ConsultarNfseResposta", [lista_erros(erros)])
+        return resposta(op, "ConsultarNfseResposta", [lista_erros(op, erros)])
     R = NS_RESP[op]
     return resposta(op, "ConsultarNfseResposta", [E(R, "ListaNfse", *[comp_nfse(nf, R) for nf in achadas])])
 

@@ -6,6 +6,12 @@ using ManagerNFSe.Modelo.Dto;
 using ManagerNFSe.Modelo.Entidades;
 using ManagerNFSe.Repositorio;
 using ManagerNFSe.Repositorio.Engine;
+using ManagerNFSe.Repositorio.SchemasV300;
+using ManagerNFSe.Sefaz;
+using ManagerNFSe.Sefaz.CancelamentoGinfes;
+using ManagerNFSe.Sefaz.ConsultaGinfes;
+using ManagerNFSe.Sefaz.EnvioGinfes;
+using ManagerNFSe.Sefaz.Fabrica;
 using Xunit;
 
 namespace ManagerNFSe.Tests
@@ -85,6 +91,36 @@ namespace ManagerNFSe.Tests
             _config.ConfigWebService.Url = "http://127.0.0.1:1/ServiceGinfesImpl";
             var falha = Assert.Throws<ApplicationException>(() => consulta.ConsultarLote("99", "123456789"));
             Assert.Contains("Erro ao efetuar operação com a GINFES", falha.Message);
+        }
+
+        /// <summary>
+        /// The generic clients built empty and configured afterwards, and the service's error lists,
+        /// which come in each reply's own namespace.
+        /// </summary>
+        [Fact]
+        public void ClientesGenericosEListasDeErroDoServico()
+        {
+            var certificado = Amostras.Certificado;
+            var envio = new EnvioLote<EnvioLoteRpsGinfes>(Ambiente.UrlGinfes, certificado);
+            var recusado = envio.EnviarLoteRps("5", "<EnviarLoteRpsEnvio xmlns=\"http://www.ginfes.com.br/servico_enviar_lote_rps_envio_v03.xsd\"/>");
+            Assert.True(recusado.Erro);
+            Assert.Contains("E160", recusado.MensagemRetorno);
+            Assert.Contains("E160", envio.ObterRetornoServico("5").MensagemRetorno);
+
+            var cancelamento = new CancelamentoNFse<CancelamentoNFseGinfes>();
+            cancelamento.SetarConfiguracao("27451938000184", "123456", certificado, Ambiente.UrlGinfes, 30);
+            Assert.Contains("E11", cancelamento.CancelarNFse("999999").MensagemRetorno);
+
+            var situacao = new ConsultaSituacaoNFse<ConsultaSituacaoNFseGinfes>("27451938000184", "123456", certificado, Ambiente.UrlGinfes, "999999", 30);
+            Assert.Contains("E11", situacao.ConsultarNFse().MensagemRetorno);
+            var status = FabricaConsulta.NovaConsultaStatusLoteRps(WebService.TipoOperacao.Homologacao, WebService.TipoWebService.Ginfes, "27451938000184", "123456", "1", Ambiente.UrlGinfes, certificado, 30, new Proxy());
+            Assert.Contains("E86", status.ConsultarStatus().MensagemRetorno);
+
+            var validador = new ValidadorSchema(Schemas.ObterSchemas()) { ArquivoXML = "<EnviarLoteRpsEnvio xmlns=\"http://www.ginfes.com.br/servico_enviar_lote_rps_envio_v03.xsd\"/>" };
+            validador.Validar();
+            var primeira = validador.Mensagem;
+            Assert.False(validador.Validar());
+            Assert.Equal(primeira, validador.Mensagem);
         }
     }
 }

@@ -196,22 +196,22 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
 
             if (xml != null)
             {
-                // ListaMensagemRetorno is matched with no namespace, while its MensagemRetorno
+                // ListaMensagemRetorno is in the reply namespace, while its MensagemRetorno
                 // children must be in the tipos namespace.
-                if (xml.Element("ListaMensagemRetorno") != null)
+                if (xml.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_lote_rps_resposta_v03.xsd")) != null)
                 {
-                    var listaMensagemRetorno = xml.Element("ListaMensagemRetorno").Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
+                    var listaMensagemRetorno = xml.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_lote_rps_resposta_v03.xsd")).Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
 
                     if (listaMensagemRetorno != null)
                     {
                         foreach (var mensagemRetorno in listaMensagemRetorno)
                         {
-                            // Each message must have Codigo, Mensagem and Correcao. They are
+                            // Each message must have Codigo and Mensagem; Correcao is optional. They are
                             // appended as "Codigo Mensagem Correcao ", so two messages give "A B C
                             // A2 B2 C2 ".
                             retornoEnvio.MensagemRetorno += string.Format("{0}", mensagemRetorno.Element(XName.Get("Codigo", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
                             retornoEnvio.MensagemRetorno += string.Format(" {0}", mensagemRetorno.Element(XName.Get("Mensagem", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
-                            retornoEnvio.MensagemRetorno += string.Format(" {0} ", mensagemRetorno.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
+                            retornoEnvio.MensagemRetorno += string.Format(" {0} ", mensagemRetorno.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd"))?.Value);
                         }
                     }
                 }

@@ -28,8 +28,7 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
 
         /// <summary>
         /// Leaves every field unset. SetarConfiguracao later sets neither TipoOperacao nor
-        /// ConfigProxy, and ConfigProxy is read on every call, so it must come from the full
-        /// constructor.
+        /// ConfigProxy, so without the full constructor no proxy is used.
         /// </summary>
         public ConsultaSituacaoNFseGinfes()
         {
@@ -66,7 +65,7 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
                         {
                             webService.Url = UrlWebService;
                         }
-                        if (ConfigProxy.HabilitarProxy)
+                        if (ConfigProxy != null && ConfigProxy.HabilitarProxy)
                         {
                             var credentialProxy = new System.Net.NetworkCredential(ConfigProxy.Usuario, ConfigProxy.Senha);
                             var proxy = new System.Net.WebProxy(string.Format("{0}.{1}", ConfigProxy.Dominio, ConfigProxy.Endereco), true);
@@ -93,7 +92,7 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
                             webService.Url = UrlWebService;
                         }
 
-                        if (ConfigProxy.HabilitarProxy)
+                        if (ConfigProxy != null && ConfigProxy.HabilitarProxy)
                         {
                             var credentialProxy = new System.Net.NetworkCredential(ConfigProxy.Usuario, ConfigProxy.Senha);
                             var proxy = new System.Net.WebProxy(string.Format("{0}.{1}", ConfigProxy.Dominio, ConfigProxy.Endereco), true);
@@ -167,17 +166,17 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
             if (xmldoc != null)
             {
                 // The same "Codigo Mensagem Correcao " concatenation as the RPS query. A missing
-                // child element throws.
-                if (xmldoc.Element("ListaMensagemRetorno") != null)
+                // Codigo or Mensagem throws.
+                if (xmldoc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_nfse_resposta_v03.xsd")) != null)
                 {
-                    var msgRetorno = xmldoc.Element("ListaMensagemRetorno").Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
+                    var msgRetorno = xmldoc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_nfse_resposta_v03.xsd")).Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
                     if (msgRetorno != null)
                     {
                         foreach (var xElement in msgRetorno)
                         {
                             retornoConsultaNota.MensagemRetorno += string.Format("{0}", xElement.Element(XName.Get("Codigo", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
                             retornoConsultaNota.MensagemRetorno += string.Format(" {0}", xElement.Element(XName.Get("Mensagem", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
-                            retornoConsultaNota.MensagemRetorno += string.Format(" {0} ", xElement.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
+                            retornoConsultaNota.MensagemRetorno += string.Format(" {0} ", xElement.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd"))?.Value);
                         }
                     }
                 }
@@ -193,9 +192,7 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
                     foreach (var xmlElement in compNfse)
                     {
                         var xmlCancelamento = xmlElement.Element(XName.Get("NfseCancelamento", "http://www.ginfes.com.br/tipos_v03.xsd"));
-                        // Matched only when NfseSubstituicao has no namespace. A namespaced
-                        // element is not found and the note falls to the authorized branch.
-                        var xmlSubstituicao = xmlElement.Element(XName.Get("NfseSubstituicao", ""));
+                        var xmlSubstituicao = xmlElement.Element(XName.Get("NfseSubstituicao", "http://www.ginfes.com.br/tipos_v03.xsd"));
                         if (xmlCancelamento != null)
                         {
                             var infNfse = xmlCancelamento.Element(XName.Get("Confirmacao", "http://www.ginfes.com.br/tipos_v03.xsd")).Element(XName.Get("InfConfirmacaoCancelamento", "http://www.ginfes.com.br/tipos_v03.xsd"));
@@ -216,9 +213,9 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
                         }
                         else if (xmlSubstituicao != null)
                         {
-                            // Both child names are unqualified. Value joins all text inside
-                            // NfseSubstituidora, including nested elements.
-                            var subNfse = xmlSubstituicao.Element(XName.Get("SubstituicaoNfse")).Element(XName.Get("NfseSubstituidora"));
+                            // Value joins all text inside NfseSubstituidora, including nested
+                            // elements.
+                            var subNfse = xmlSubstituicao.Element(XName.Get("SubstituicaoNfse", "http://www.ginfes.com.br/tipos_v03.xsd")).Element(XName.Get("NfseSubstituidora", "http://www.ginfes.com.br/tipos_v03.xsd"));
                             retornoConsultaNota.MensagemRetorno = string.Format("Substituída por nota n°: {0}", subNfse.Value);
                         }
                         else

@@ -186,18 +186,18 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
 
 
                 // Read independently of the fields above, so one reply can fill the number, the
-                // status and the messages. The list is looked up without a namespace, and a
-                // message missing Codigo, Mensagem or Correcao throws.
-                if (xmldoc.Element("ListaMensagemRetorno") != null)
+                // status and the messages. The list is in the reply namespace, and a message
+                // missing Codigo or Mensagem throws.
+                if (xmldoc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_situacao_lote_rps_resposta_v03.xsd")) != null)
                 {
-                    var msgRetorno = xmldoc.Element("ListaMensagemRetorno").Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
+                    var msgRetorno = xmldoc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_situacao_lote_rps_resposta_v03.xsd")).Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
                     if (msgRetorno != null)
                     {
                         foreach (var xElement in msgRetorno)
                         {
                             statusLoteDto.MensagemRetorno += string.Format("{0}", xElement.Element(XName.Get("Codigo", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
                             statusLoteDto.MensagemRetorno += string.Format(" {0}", xElement.Element(XName.Get("Mensagem", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
-                            statusLoteDto.MensagemRetorno += string.Format(" {0} ", xElement.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
+                            statusLoteDto.MensagemRetorno += string.Format(" {0} ", xElement.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd"))?.Value);
                         }
                     }
                 }

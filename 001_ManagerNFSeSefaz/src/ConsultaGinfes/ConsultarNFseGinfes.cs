@@ -151,9 +151,9 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
             
             if (_doc != null)
             {
-                if (_doc.Element("ListaMensagemRetorno") != null)
+                if (_doc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_nfse_resposta_v03.xsd")) != null)
                 {
-                    var elLista = _doc.Element("ListaMensagemRetorno").Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
+                    var elLista = _doc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_nfse_resposta_v03.xsd")).Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
                     if (elLista != null)
                     {
                         foreach (var item in elLista)

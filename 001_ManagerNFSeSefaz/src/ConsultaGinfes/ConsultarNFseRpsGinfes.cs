@@ -166,7 +166,7 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
 
         /// <summary>
         /// Values are written into the XML verbatim, with no escaping. Serie must not be null
-        /// because it is trimmed. The RPS type is always sent as 1.
+        /// because it is trimmed.
         /// </summary>
         private string Mensagem()
         {
@@ -176,7 +176,7 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
             mensagem.AppendLine("  <IdentificacaoRps>");
             mensagem.AppendLine(string.Format("<tipos:Numero>{0}</tipos:Numero>", NumeroRps));
             mensagem.AppendLine(string.Format("<tipos:Serie>{0}</tipos:Serie>", Serie.Trim()));
-            mensagem.AppendLine(string.Format("<tipos:Tipo>1</tipos:Tipo>"));
+            mensagem.AppendLine(string.Format("<tipos:Tipo>{0}</tipos:Tipo>", Tipo));
             mensagem.AppendLine("  </IdentificacaoRps>");
 
             mensagem.AppendLine("<Prestador>");
@@ -217,19 +217,19 @@ namespace ManagerNFSe.Sefaz.ConsultaGinfes
             var xmldoc = XDocument.Parse(XmlRetornoConsulta).Root;
             if (xmldoc != null)
             {
-                // The error list is looked up without a namespace, while its children use the
-                // tipos namespace. Each message adds "Codigo Mensagem Correcao ", so two messages
-                // give "A1 m1 c1 A2 m2 c2 ". A message missing any of the three children throws.
-                if (xmldoc.Element("ListaMensagemRetorno") != null)
+                // The error list is in the reply namespace, while its children use the tipos
+                // namespace. Each message adds "Codigo Mensagem Correcao ", so two messages give
+                // "A1 m1 c1 A2 m2 c2 ". A message missing Codigo or Mensagem throws.
+                if (xmldoc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_nfse_rps_resposta_v03.xsd")) != null)
                 {
-                    var msgRetorno = xmldoc.Element("ListaMensagemRetorno").Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
+                    var msgRetorno = xmldoc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_consultar_nfse_rps_resposta_v03.xsd")).Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
                     if (msgRetorno != null)
                     {
                         foreach (var xElement in msgRetorno)
                         {
                             retornoConsultaNota.MensagemRetorno += string.Format("{0}", xElement.Element(XName.Get("Codigo", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
                             retornoConsultaNota.MensagemRetorno += string.Format(" {0}", xElement.Element(XName.Get("Mensagem", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
-                            retornoConsultaNota.MensagemRetorno += string.Format(" {0} ", xElement.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
+                            retornoConsultaNota.MensagemRetorno += string.Format(" {0} ", xElement.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd"))?.Value);
                         }
                     }
                 }

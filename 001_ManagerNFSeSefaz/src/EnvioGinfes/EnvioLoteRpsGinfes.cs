@@ -20,9 +20,8 @@ namespace ManagerNFSe.Sefaz.EnvioGinfes
         private ManagerNFSe.Modelo.Dto.Proxy ConfigProxy;
 
         /// <summary>
-        /// The parameterless constructor leaves ConfigProxy null, so ConsultaWebService throws
-        /// unless another path sets the proxy first; SetarConfiguracao sets only URL and
-        /// certificate.
+        /// The parameterless constructor leaves ConfigProxy null, so no proxy is used unless
+        /// another path sets it; SetarConfiguracao sets only URL and certificate.
         /// </summary>
         public EnvioLoteRpsGinfes() { }
         public EnvioLoteRpsGinfes(TipoOperacao tipoOperacao, string urlWebService, X509Certificate2 certificado, ManagerNFSe.Modelo.Dto.Proxy configProxy)
@@ -51,7 +50,7 @@ namespace ManagerNFSe.Sefaz.EnvioGinfes
                             _WebService.Url = this.UrlWebService;
                         }
 
-                        if (this.ConfigProxy.HabilitarProxy)
+                        if (this.ConfigProxy != null && this.ConfigProxy.HabilitarProxy)
                         {
                             var credential = new System.Net.NetworkCredential(this.ConfigProxy.Usuario, this.ConfigProxy.Senha);
                             // The proxy address is Dominio and Endereco joined by a dot, e.g.
@@ -82,7 +81,7 @@ namespace ManagerNFSe.Sefaz.EnvioGinfes
                             _WebService.Url = this.UrlWebService;
                         }
 
-                        if (this.ConfigProxy.HabilitarProxy)
+                        if (this.ConfigProxy != null && this.ConfigProxy.HabilitarProxy)
                         {
                             var credential = new System.Net.NetworkCredential(this.ConfigProxy.Usuario, this.ConfigProxy.Senha);
                             var proxy = new System.Net.WebProxy(string.Format("{0}.{1}", this.ConfigProxy.Dominio, this.ConfigProxy.Endereco), true);
@@ -141,21 +140,21 @@ namespace ManagerNFSe.Sefaz.EnvioGinfes
             retorno.XmlRetorno = doc.ToString(SaveOptions.DisableFormatting);
             retorno.NumeroNota = numeroNota;
 
-            // ListaMensagemRetorno is looked up without a namespace, while its children use the
-            // tipos namespace.
-            if (doc.Element("ListaMensagemRetorno") != null)
+            // ListaMensagemRetorno is in the reply namespace, while its children use the tipos
+            // namespace.
+            if (doc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_enviar_lote_rps_resposta_v03.xsd")) != null)
             {
-                var elLista = doc.Element("ListaMensagemRetorno").Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
+                var elLista = doc.Element(XName.Get("ListaMensagemRetorno", "http://www.ginfes.com.br/servico_enviar_lote_rps_resposta_v03.xsd")).Elements(XName.Get("MensagemRetorno", "http://www.ginfes.com.br/tipos_v03.xsd"));
                 if (elLista != null)
                 {
                     foreach (var el in elLista)
                     {
                         // Each message adds "Codigo Mensagem Correcao " to the text, e.g. "E10
-                        // Invalid RPS Fix it ". A message missing any of the three elements throws
-                        // NullReferenceException.
+                        // Invalid RPS Fix it ". Correcao is optional; a message missing Codigo or
+                        // Mensagem throws NullReferenceException.
                         retorno.MensagemRetorno += string.Format("{0}", el.Element(XName.Get("Codigo", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
                         retorno.MensagemRetorno += string.Format(" {0}", el.Element(XName.Get("Mensagem", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
-                        retorno.MensagemRetorno += string.Format(" {0} ", el.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd")).Value);
+                        retorno.MensagemRetorno += string.Format(" {0} ", el.Element(XName.Get("Correcao", "http://www.ginfes.com.br/tipos_v03.xsd"))?.Value);
                     }
                 }
             }
