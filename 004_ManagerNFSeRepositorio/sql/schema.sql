@@ -4,10 +4,8 @@
    (scripts/firebird.sh does that). Identifiers are unquoted, so Firebird stores them in upper
    case; DataRow["Name"] lookups are case-insensitive, so the code's mixed-case names work.
    Money columns are NUMERIC(15,2) NOT NULL DEFAULT 0 because the code adds them up in SQL.
-   Left out on purpose (the code probes for them and works without them):
-     NotasFiscais.ValorImpFinalCons (not needed by any job);
-     MovEstoqueImposto.AliqAproxTribFederal: when present, GeradorXMLNota.GetDtValorServico adds
-     subqueries that use isnull(), which Firebird lacks, so the RPS XML would fail. */
+   Left out on purpose (the code probes for it and works without it):
+     NotasFiscais.ValorImpFinalCons (not needed by any job). */
 
 CREATE TABLE versao (
   versao    INTEGER NOT NULL,
@@ -155,10 +153,11 @@ CREATE TABLE MovEstoque (
 );
 
 /* Approximate tax rates per line; read only when the probed column AliqAproxTribFederal
-   exists, which it does not here (see the header). */
+   exists, as it does here. */
 CREATE TABLE MovEstoqueImposto (
   Empresa            INTEGER NOT NULL,
   NumLancamento      INTEGER NOT NULL,
+  AliqAproxTribFederal NUMERIC(9,4),
   AliqAproxFederal   NUMERIC(9,4),
   AliqAproxEstadual  NUMERIC(9,4),
   AliqAproxMunicipal NUMERIC(9,4),

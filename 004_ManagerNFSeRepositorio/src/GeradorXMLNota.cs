@@ -44,6 +44,7 @@ namespace ManagerNFSe.Repositorio
             TipoWebService = Configuracao.ConfigWebService.Tipo;
             TipoBanco = Configuracao.ConfigBancoDados.TipoBanco;
             tabelaSequenciaRps = string.Format("NUMERORPS_{0}", Configuracao.ConfigSistema.SerieNota);
+            LayoutGinfes = FabricaLayoutNota.NovoLayoutNotaServico(TipoWebService);
         }
 
         public string GeraXmlSite(X509Certificate2 certificate2)
@@ -233,7 +234,7 @@ namespace ManagerNFSe.Repositorio
             if (_dataSetNota.Tables[NomeTabItemServico].Rows[0]["TipoServicoLista"] == DBNull.Value)
             {
                 throw new ApplicationException(
-                    string.Format("O Cód. Serviço {0} não possui Lista de serviço cadastrada", dtItem.Rows[0]["TipoServicoLista"]));
+                    string.Format("O Cód. Serviço {0} não possui Lista de serviço cadastrada", dtItem.Rows[0]["CodServico"]));
             }
 
             DataTable dtTomador = GetDtTomador();
@@ -353,7 +354,7 @@ namespace ManagerNFSe.Repositorio
             // to write.
             if (contemValorTotalTribAprox == true)
             {
-                strSql.AppendLine("   , (Select SUM(ME.ValorTotal * isnull(MI.AliqAproxFederal,0)) ");
+                strSql.AppendLine($"   , (Select SUM(ME.ValorTotal * {(TipoBanco == ProviderBanco.SqlServer ? "IsNull" : "coalesce")}(MI.AliqAproxFederal,0)) ");
                 strSql.AppendLine("From MovEstoque ME");
                 strSql.AppendLine("Left Join MovEstoqueImposto MI on MI.Empresa = ME.Empresa");
                 strSql.AppendLine("							  and MI.NumLancamento = ME.NumLancamento");
@@ -361,7 +362,7 @@ namespace ManagerNFSe.Repositorio
                 strSql.AppendLine("  and ME.TipoControle = NF.TipoControle");
                 strSql.AppendLine("  and ME.CodControle = NF.CodControle) as TotalTribFederal,");
                 
-                strSql.AppendLine("(Select SUM(ME.ValorTotal * isnull(MI.AliqAproxEstadual,0)) ");
+                strSql.AppendLine($"(Select SUM(ME.ValorTotal * {(TipoBanco == ProviderBanco.SqlServer ? "IsNull" : "coalesce")}(MI.AliqAproxEstadual,0)) ");
                 strSql.AppendLine("From MovEstoque ME");
                 strSql.AppendLine("Left Join MovEstoqueImposto MI on MI.Empresa = ME.Empresa");
                 strSql.AppendLine("							  and MI.NumLancamento = ME.NumLancamento");
@@ -369,7 +370,7 @@ namespace ManagerNFSe.Repositorio
                 strSql.AppendLine("  and ME.TipoControle = NF.TipoControle");
                 strSql.AppendLine("  and ME.CodControle = NF.CodControle) as TotalTribEstadual,");
 
-                strSql.AppendLine("(Select SUM(ME.ValorTotal * isnull(MI.AliqAproxMunicipal,0)) ");
+                strSql.AppendLine($"(Select SUM(ME.ValorTotal * {(TipoBanco == ProviderBanco.SqlServer ? "IsNull" : "coalesce")}(MI.AliqAproxMunicipal,0)) ");
                 strSql.AppendLine("From MovEstoque ME");
                 strSql.AppendLine("Left Join MovEstoqueImposto MI on MI.Empresa = ME.Empresa");
                 strSql.AppendLine("							  and MI.NumLancamento = ME.NumLancamento");
@@ -837,9 +838,9 @@ namespace ManagerNFSe.Repositorio
                         if (numPedido < 1)
                             pulaLinha += "PEDIDO(S): ";
 
-                        // An order code is added only when the text does not already contain it,
-                        // so repeated orders are not listed twice.
-                        pulaLinha += (!pulaLinha.Contains(rowItem2["CodPedido"].ToString()) ? $"{rowItem2["CodPedido"]}" : string.Empty);
+                        // Each order code is followed by a space and added only when the text does not
+                        // already hold it between spaces, so repeated orders are not listed twice.
+                        pulaLinha += (!pulaLinha.Contains($" {rowItem2["CodPedido"]} ") ? $"{rowItem2["CodPedido"]} " : string.Empty);
                         numPedido++;
                     }
                 }
@@ -888,20 +889,20 @@ namespace ManagerNFSe.Repositorio
 
                     if (totalTribFederal > 0.00)
                     {
-                        strBuilder.Append(String.Format("Federal: R$ {0:F2}", totalTribFederal));
+                        strBuilder.Append(String.Format("Federal: R$ {0:F2} ", totalTribFederal));
                     }
 
                     if (totalTribEstadual > 0.00)
                     {
-                        strBuilder.Append(String.Format("Estadual: R$ {0:F2}", totalTribEstadual));
+                        strBuilder.Append(String.Format("Estadual: R$ {0:F2} ", totalTribEstadual));
                     }
 
                     if (totalTribMunicipal > 0.00)
                     {
-                        strBuilder.Append(String.Format("Municipal: R$ {0:F2}", totalTribMunicipal));
+                        strBuilder.Append(String.Format("Municipal: R$ {0:F2} ", totalTribMunicipal));
                     }
 
-                    vDescricao += $"{Environment.NewLine}{strBuilder.ToString()}";
+                    vDescricao += $"{Environment.NewLine}{strBuilder.ToString().TrimEnd()}";
                 }
             }
             else if (contemValorTotalImpConsumidor)

@@ -100,9 +100,7 @@ namespace ManagerNFSe.Repositorio
 
         private static string ObterMensagem(string mensagem)
         {
-            // The date is written as dd/MM/yyyy, while the same-day check compares against the
-            // current culture's short date; under a culture with another date format the first
-            // line never matches and the log restarts on every call.
+            // The date is written as dd/MM/yyyy, the format the same-day check looks for.
             return string.Format("Data: {0} - Mensagem: {1}{2}", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), mensagem, Environment.NewLine);
         }
 
@@ -122,9 +120,8 @@ namespace ManagerNFSe.Repositorio
                     leitura.Close();
                     leitura.Dispose();
 
-                    // An empty file makes ReadLine return null, so Contains throws and the caller
-                    // receives ApplicationException.
-                    if (primeiraLinha.Contains(string.Format("{0}", DateTime.Now.ToShortDateString())))
+                    // An empty file makes ReadLine return null and counts as not from today.
+                    if (primeiraLinha != null && primeiraLinha.Contains(string.Format("{0}", DateTime.Now.ToString("dd/MM/yyyy"))))
                     {
                         return true;
                     }

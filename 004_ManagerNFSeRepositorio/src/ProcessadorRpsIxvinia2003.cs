@@ -987,7 +987,7 @@ namespace ManagerNFSe.Repositorio
 
             // "top 10" is SQL Server syntax; Firebird uses "first" as in
             // VerificarVersaoBancoDados.
-            sqlSelect.AppendLine(@"Select top 10");
+            sqlSelect.AppendLine(ConfigAplicacao.ConfigBancoDados.TipoBanco == ProviderBanco.Firebird ? "Select first 10" : "Select top 10");
             sqlSelect.AppendLine(@"    NF.Empresa, NF.TipoControle, NF.CodControle, Ent.RazaoSocial, NF.SequenciaLoteNFe,");
             sqlSelect.AppendLine(@"    NF.NumDocumento, NF.Serie, NF.ValorTotalNota, NF.DataMovimento");
             sqlSelect.AppendLine(@" From NotasFiscais NF");

@@ -29,7 +29,7 @@ namespace ManagerNFSe.Repositorio
         {
             ConfigAplicacao = configuracao;
             GravadorLog = new GravacaoLog();
-            
+            LayoutNota = new LayoutGinfes();
         }
 
         public void SetarConfiguracao(ConfigAplicacaoDto configuracao)

@@ -118,11 +118,23 @@ namespace ManagerNFSe.Tests
             var chave = LayoutGinfes.ObterDadosNota(xml, "9").ChaveAcesso;
             File.WriteAllText(Path.Combine(config.ConfigImpressao.CaminhoArquivoExportacao, "101_" + chave + ".pdf"), "DANFSE");
             var pedido = Path.Combine(config.DiretoriosAplicacao.DirTemp, "101_MAI.xml");
-            File.WriteAllText(pedido, "<Email><NumeroNota>101</NumeroNota><ChaveAcesso>" + chave + "</ChaveAcesso><EmailTomador>pedido" + numero + "@example.com</EmailTomador></Email>");
+            File.WriteAllText(pedido, "<Email><NumeroNota>101</NumeroNota><ChaveAcesso>" + chave + "</ChaveAcesso><EmailTomador>pedido" + numero + "@example.com;</EmailTomador></Email>");
             desde = Tamanho(Smtp);
             new EngineConsultaLote(processador).EnviarEmailIXVINIA50(new FileInfo(pedido));
             Tela.Esperar(() => Mensagens(desde).Any(x => x.Contains("To: pedido" + numero)));
             Assert.Equal(File.ReadAllBytes(nota.NomeArquivoXml), Anexo(Mensagens(desde).Single(x => x.Contains("To: pedido" + numero)), "text/xml"));
+
+            // An RsNet company e-mails each NFS-e it receives, with no PDF export.
+            var rsnet = Ambiente.Configuracao(string.Empty);
+            rsnet.ConfigSistema.Tipo = Sistema.TipoSistema.RsNet;
+            rsnet.ConfigImpressao.EnviarEmail = true;
+            rsnet.ConfigImpressao.ConfigEmail = new Impressao.Email { ServidorSmtp = "127.0.0.1", Porta = 2525, EmailRemetente = "nfse@demonstracao.example" };
+            var processadorRsNet = Registry.ObterProcessador(rsnet);
+            var enviado = GinfesTests.EnviarLote(processadorRsNet, Amostras.Rps(numero));
+            desde = Tamanho(Smtp);
+            Assert.True(new EngineConsultaLote(processadorRsNet).ConsultarLote(numero.ToString(), enviado.NumeroProtocolo));
+            var backup = File.ReadAllBytes(Directory.GetFiles(rsnet.DiretoriosAplicacao.DirBackup, numero + "_*.xml").Single());
+            Tela.Esperar(() => Mensagens(desde).Any(x => x.Contains("To: cliente@example.com") && x.Contains("text/xml") && Anexo(x, "text/xml").SequenceEqual(backup)));
 
             desde = Tamanho(Smtp);
             config.ConfigImpressao.ConfigEmail.EmailRemetente = "teste" + numero + "@demonstracao.example";

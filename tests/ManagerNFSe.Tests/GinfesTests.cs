@@ -88,6 +88,17 @@ namespace ManagerNFSe.Tests
             var erro = Directory.GetFiles(_config.DiretoriosAplicacao.DirValidacaoErro, "99_*").Single();
             Assert.NotEmpty(UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(erro)).Mensagem);
 
+            // A batch file that is not XML gets its error file, its message holding the stack trace.
+            File.WriteAllText(Path.Combine(_config.DiretoriosAplicacao.DirEnvio, "98_ENV.Xml"), "<EnviarLoteRpsEnvio>");
+            var engine = new EngineEnvioLote(Registry.ObterProcessador(_config));
+            var enviado = new ManualResetEvent(false);
+            engine.OnEnvioCompleted += () => enviado.Set();
+            engine.IniciaMonitoramento();
+            Assert.True(enviado.WaitOne(60000));
+            var mensagem = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Path.Combine(_config.DiretoriosAplicacao.DirValidacaoErro, "98_ERRO.xml"))).Mensagem;
+            Assert.StartsWith("Erro ao enviar lotes pendentes", mensagem);
+            Assert.Contains("<", mensagem);
+
             _config.ConfigWebService.Url = "http://127.0.0.1:1/ServiceGinfesImpl";
             var falha = Assert.Throws<ApplicationException>(() => consulta.ConsultarLote("99", "123456789"));
             Assert.Contains("Erro ao efetuar operação com a GINFES", falha.Message);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -39,6 +40,7 @@ namespace ManagerNFSe.Tests
             Assert.Equal(new[] { 101, 102, 103 }, pendentes.Select(x => x.NumeroNota).OrderBy(x => x));
             Assert.All(pendentes, x => Assert.False(string.IsNullOrEmpty(x.Tomador)));
             Assert.Empty(processador.ObterListaNotasPendentes(DateTime.Today.AddDays(1), DateTime.Today.AddDays(2), 101, 103));
+            Assert.Contains(processador.ObterListaNotasPendentes(), x => x.NumeroNota == 104);
 
             Assert.Contains(processador.ObterListaNotasEnviadas(DateTime.Today.AddDays(-1), DateTime.Today, 0, 999999), x => x.NumeroNota == 100);
             Assert.Contains(processador.ObterListaAReimprimir(DateTime.Today.AddDays(-1), DateTime.Today, 0, 999999, 0, 999999, "", "ZZZZZZZ"), x => x.NumeroNota == 100);
@@ -89,6 +91,39 @@ namespace ManagerNFSe.Tests
             Assert.True(processador.VerificarSequenciaNotaEnviada(pendentes.Single(x => x.NumeroNota == 101)));
             Assert.False(processador.VerificarSequenciaNotaEnviada(pendentes.Single(x => x.NumeroNota == 103)));
             Assert.NotEmpty(processador.SequenciaNotas);
+        }
+
+        [Fact]
+        public void DiscriminacaoListaCadaPedidoDaNotaUmaVez()
+        {
+            _config.ConfigSistema.ExibirNumeroPedido = true;
+            var processador = Processador();
+            Executor.ExecuteNonQuery("insert into MovEstoque (Empresa, NumLancamento, TipoControle, CodControle, CodProduto, CodServico, CodEntidade, CodPedido, Descricao, QuantAtendida, ValorTotal, ValorBaseIcm) values (1, 7, 2, 1004, 8888888, '3', 'C000002', 100, 'Retorno', 1, 10, 10)");
+            processador.NotasDtoParaGeracao = processador.ObterListaNotasPendentes(DateTime.Today.AddDays(-1), DateTime.Today, 0, 0).Where(x => x.NumeroNota == 104).ToList();
+
+            var discriminacao = XDocument.Parse(processador.ObtemLoteRPS().XML).Descendants(Tipos + "Discriminacao").Single().Value;
+
+            var pedidos = discriminacao.Substring(discriminacao.IndexOf("PEDIDO(S):") + 10).Split(new[] { ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "100", "1004" }, pedidos.OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ExecutorFechaAsConexoesQueAbre()
+        {
+            Processador();
+            Func<int> conexoes = () => Convert.ToInt32(Executor.ExecuteScalar("select count(*) from mon$attachments"));
+            var antes = conexoes();
+            var parametros = new Dictionary<string, object> { { "@Empresa", 1 }, { "@TipoControle", 2 }, { "@CodControle", 0 }, { "@NumeroCupom", 0 }, { "@NumeroSerieECF", "" } };
+
+            for (var i = 0; i < 3; i++)
+            {
+                Executor.ExecuteNonQuery("update NotasFiscais set Serie = Serie where CodControle = 0");
+                Executor.ExecuteNonQuery("update NotasFiscais set Serie = Serie where CodControle = @CodControle", new Dictionary<string, object> { { "@CodControle", 0 } });
+                Executor.GetDataTable("select Serie from NotasFiscais where CodControle = @CodControle", new Dictionary<string, object> { { "@CodControle", 0 } });
+                Executor.ExecutarProcedure("Execute procedure AtualizarCupomFiscal (@Empresa, @TipoControle, @CodControle, @NumeroCupom, @NumeroSerieECF)", parametros);
+            }
+
+            Assert.Equal(antes, conexoes());
         }
 
         [Fact]

@@ -192,7 +192,7 @@ namespace ManagerNFSe.Repositorio.Engine
                                 arquivoDto.NomeArquivoPdfBoleto = ObterNomeArquivoBoleto(arquivoDto);
                             }
 
-                            if (Configuracao.ConfigImpressao.HabilitarExportacaoPdf)
+                            if (Configuracao.ConfigImpressao.EnviarEmail)
                             {
                                 // A PDF that was not exported is sent as an empty name, so the
                                 // email goes out without it.
@@ -201,7 +201,8 @@ namespace ManagerNFSe.Repositorio.Engine
                                     arquivoDto.NomeArquivoPdf = string.Empty;
                                 }
 
-                                EnvioEmail.EnviarEmail(Configuracao.ConfigImpressao.ConfigEmail, arquivoDto, Configuracao.ConfigSistema.NomeEmpresa, this.ProcessadorRps);
+                                // The RsNet processor has no contacts, so the addresses come from the note.
+                                EnvioEmail.EnviarEmail(Configuracao.ConfigImpressao.ConfigEmail, arquivoDto, Configuracao.ConfigSistema.NomeEmpresa, null);
                             }
 
                             // Return files are deleted using the number read from each note's XML.
@@ -374,6 +375,7 @@ namespace ManagerNFSe.Repositorio.Engine
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
             }
             catch (Exception ex)//ERRO GERAL -- NÃO SERÁ RESPONDIDO

@@ -79,8 +79,8 @@ namespace ManagerNFSe.Repositorio.Engine
         /// </summary>
         public bool IniciarMonitoramento(int tempo)
         {
-            // Each call creates a new timer without disposing the previous one, so calling this
-            // twice leaves both timers firing.
+            // A previous timer is disposed first, so calling this twice leaves one timer firing.
+            this.TimerEnvioAutomatico?.Dispose();
             this.TimerEnvioAutomatico = new System.Threading.Timer(new TimerCallback(this.EnvioAutomatico));
             return this.TimerEnvioAutomatico.Change(tempo * 1000, tempo * 1000);
         }
@@ -91,7 +91,7 @@ namespace ManagerNFSe.Repositorio.Engine
         /// </summary>
         public bool PararMonitaramento()
         {
-            if (this.ThreadMonitoramento.ThreadState == ThreadState.Running)
+            if ((this.ThreadMonitoramento.ThreadState & ~ThreadState.Background) == ThreadState.Running)
             {
                 this.ThreadMonitoramento.Abort();
             }
@@ -137,14 +137,22 @@ namespace ManagerNFSe.Repositorio.Engine
 
         /// <summary>
         /// After each run the period is reset from TempoResposta, which replaces the interval given
-        /// to IniciarMonitoramento.
+        /// to IniciarMonitoramento. The timer is held while a run lasts, so runs never overlap.
         /// </summary>
         private void EnvioAutomatico(object obj)
         {
-            this.EnvioLotesPendentes();
+            try
+            {
+                TimerEnvioAutomatico.Change(Timeout.Infinite, Timeout.Infinite);
+                this.EnvioLotesPendentes();
 
-            var tempo = Configuracao.ConfigWebService.TempoResposta;
-            TimerEnvioAutomatico.Change(tempo * 1000, tempo * 1000);
+                var tempo = Configuracao.ConfigWebService.TempoResposta;
+                TimerEnvioAutomatico.Change(tempo * 1000, tempo * 1000);
+            }
+            catch (ObjectDisposedException)
+            {
+                // PararMonitaramento disposed the timer while this run was sending.
+            }
         }
 
         /// <summary>

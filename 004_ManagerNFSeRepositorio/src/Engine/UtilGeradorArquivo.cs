@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security;
 using System.Text;
 using System.Xml.Linq;
 
@@ -13,15 +14,14 @@ namespace ManagerNFSe.Repositorio.Engine
     public class UtilGeradorArquivo
     {
         /// <summary>
-        /// Values are inserted without escaping, so a message holding "&lt;" or "&amp;" yields text
-        /// that XDocument.Parse in SalvarArquivo rejects.
+        /// The message is escaped, so a message holding "&lt;" or "&amp;" is kept as text.
         /// </summary>
         public static string GerarArquivo(string lote, string mensagem)
         {
             StringBuilder builderRetorno = new StringBuilder();
             builderRetorno.AppendLine("<Retorno>");
             builderRetorno.AppendLine(String.Format("<NumeroNota>{0}</NumeroNota>", lote));
-            builderRetorno.AppendLine(String.Format("<Mensagem>{0}</Mensagem>", mensagem));
+            builderRetorno.AppendLine(String.Format("<Mensagem>{0}</Mensagem>", SecurityElement.Escape(mensagem)));
             builderRetorno.AppendLine("</Retorno>");
 
             return builderRetorno.ToString();
@@ -36,13 +36,13 @@ namespace ManagerNFSe.Repositorio.Engine
             StringBuilder builderRetorno = new StringBuilder();
             builderRetorno.AppendLine("<Retorno>");
             builderRetorno.AppendLine(String.Format("<NumeroNota>{0}</NumeroNota>", arquivoRetorno.Numero));
-            builderRetorno.AppendLine(String.Format("<Mensagem>{0}</Mensagem>", arquivoRetorno.Mensagem));
+            builderRetorno.AppendLine(String.Format("<Mensagem>{0}</Mensagem>", SecurityElement.Escape(arquivoRetorno.Mensagem)));
             builderRetorno.AppendLine(String.Format("<Status>{0}</Status>", arquivoRetorno.Status));
             if (!(arquivoRetorno.Erro))
             {
                 builderRetorno.AppendLine(String.Format("<NumeroProtocolo>{0}</NumeroProtocolo>", arquivoRetorno.NumeroProtocolo));
             }            
-            builderRetorno.AppendLine(String.Format("<EmailTomador>{0}</EmailTomador>", arquivoRetorno.EmailTomador));
+            builderRetorno.AppendLine(String.Format("<EmailTomador>{0}</EmailTomador>", SecurityElement.Escape(arquivoRetorno.EmailTomador)));
             builderRetorno.AppendLine(String.Format("<XmlRetorno>{0}</XmlRetorno>", arquivoRetorno.XmlRetorno));
             builderRetorno.AppendLine("</Retorno>");          
 
@@ -50,8 +50,7 @@ namespace ManagerNFSe.Repositorio.Engine
         }
 
         /// <summary>
-        /// Each key becomes an element name, so keys must be valid XML names and values must not
-        /// contain markup characters.
+        /// Each key becomes an element name, so keys must be valid XML names; values are escaped.
         /// </summary>
         public static string GerarRetornoIXVINIA50(Dictionary<string, string> parametros)
         {
@@ -59,7 +58,7 @@ namespace ManagerNFSe.Repositorio.Engine
             builderRetorno.AppendLine("<Retorno>");
             foreach (KeyValuePair<string, string> item in parametros)
             {
-                builderRetorno.AppendLine(String.Format("<{0}>{1}</{0}>", item.Key, item.Value));
+                builderRetorno.AppendLine(String.Format("<{0}>{1}</{0}>", item.Key, SecurityElement.Escape(item.Value)));
             }
             builderRetorno.AppendLine("</Retorno>");
 
@@ -94,8 +93,6 @@ namespace ManagerNFSe.Repositorio.Engine
             string xmlConvertido = GerarArquivo(arquivoRetorno);
             if (!string.IsNullOrEmpty(xmlConvertido))
             {
-                // The round trip also strips every "&", which keeps stray ampersands from breaking
-                // the parse below.
                 xmlConvertido = ConvertStringToUtf8(xmlConvertido);
                 xmlConvertido.Replace("&", " ");
             }
@@ -175,7 +172,7 @@ namespace ManagerNFSe.Repositorio.Engine
 
                 if (!string.IsNullOrEmpty(arquivoRetornoDTO.Mensagem))
                 {
-                    xmlArquivo = ConvertStringToUtf8(arquivoRetornoDTO.Mensagem);
+                    arquivoRetornoDTO.Mensagem = ConvertStringToUtf8(arquivoRetornoDTO.Mensagem);
                 }
 
                 return arquivoRetornoDTO;
@@ -198,7 +195,7 @@ namespace ManagerNFSe.Repositorio.Engine
         }
 
         /// <summary>
-        /// The result is a new string and also has every "&amp;" removed.
+        /// The result is a new string; characters outside Latin-1 come out as substitutes.
         /// </summary>
         public static string ConvertStringToUtf8(string mensagem)
         {
@@ -206,7 +203,7 @@ namespace ManagerNFSe.Repositorio.Engine
             Encoding toEncoding = Encoding.UTF8;
             byte[] fromBytes = fromEncoding.GetBytes(mensagem);
             byte[] toBytes = Encoding.Convert(fromEncoding, toEncoding, fromBytes);
-            return toEncoding.GetString(toBytes).Replace("&",string.Empty);
+            return toEncoding.GetString(toBytes);
         }
     }
 

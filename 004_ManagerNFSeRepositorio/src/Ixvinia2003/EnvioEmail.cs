@@ -13,8 +13,8 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
     public class EnvioEmail
     {
         /// <summary>
-        /// This field is static, so every call overwrites it. Concurrent sends share whichever
-        /// processor was set last.
+        /// Each send reads the processor it was given from a local of the same name, so
+        /// concurrent sends do not share this field.
         /// </summary>
         private static IProcessadorRps processadorRps = null;
 
@@ -23,7 +23,8 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
             Attachment anexoXmlnota = null;
             Attachment anexoPdf = null;
 
-            processadorRps = _processadorRps;
+            var processadorRps = _processadorRps;
+            MailMessage mensagemSender = null;
 
             try
             {
@@ -52,7 +53,7 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
                 var mailFrom = new MailAddress(configEmail.EmailRemetente, nomeRemetente);
                 String[] emailsTomadorList;
                 // Without a processor, the addresses come from the invoice field split on ';'. An
-                // empty entry, such as a trailing ';', makes MailAddress throw.
+                // empty entry, such as a trailing ';', is skipped below.
                 if (processadorRps == null)
                 {
                     emailsTomadorList = nota.EmailTomador.Split(';');
@@ -62,7 +63,7 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
                     emailsTomadorList = processadorRps.ObterContatosCliente(nota);
                 }
 
-                var mensagemSender = new MailMessage
+                mensagemSender = new MailMessage
                 {
                     From = mailFrom
                 };
@@ -72,6 +73,8 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
                 var cont = 0;
                 foreach (var emailTomador in emailsTomadorList)
                 {
+                    if (String.IsNullOrWhiteSpace(emailTomador))
+                        continue;
                     cont++;
                     if (cont == 1)
                         mensagemSender.To.Add(new MailAddress(emailTomador));
@@ -102,9 +105,9 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
                 }
                 else if (configEmail.CorpoEmail.Contains("\n") || configEmail.CorpoEmail.Contains("\r"))
                 {
-                    // Normalises line breaks: "\n" is first turned into "\r", then every "\r"
-                    // becomes NewLine. So "\r\n" ends up as two line breaks.
-                    corpoEmail += configEmail.CorpoEmail.Replace("\n", "\r").Replace("\r", Environment.NewLine);
+                    // Normalises line breaks: "\r\n" and "\n" are first turned into "\r", then every
+                    // "\r" becomes NewLine.
+                    corpoEmail += configEmail.CorpoEmail.Replace("\r\n", "\r").Replace("\n", "\r").Replace("\r", Environment.NewLine);
                 }
                 else
                     corpoEmail += configEmail.CorpoEmail;
@@ -140,11 +143,13 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003
                 }
 
                 smtp.Send(mensagemSender);
+                // Disposing the message releases its attached files.
+                mensagemSender.Dispose();
             }
             catch (Exception exc)
             {
-                // Only the last slip attachment and the XML attachment are disposed here. Earlier
-                // slip attachments and the message itself are not.
+                // The message is disposed with every attachment it holds.
+                mensagemSender?.Dispose();
                 if (anexoPdf != null)
                     anexoPdf.Dispose();
 

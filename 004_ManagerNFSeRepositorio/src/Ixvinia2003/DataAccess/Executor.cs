@@ -36,8 +36,7 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003.DataAccess
 
         public static DataTable GetDataTable(string comandoSQL, Dictionary<string, object> parametros)
         {
-            // This connection is opened and never closed here, unlike the unparameterised
-            // overload.
+            // This connection is opened here and closed once the data is read.
             var connection = DataBase.CreateOpenConnection();
             var command = DataBase.CreateCommand(comandoSQL, connection);
 
@@ -53,7 +52,8 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003.DataAccess
                 }
             }
 
-            return GetDataTable(command);
+            using (connection)
+                return GetDataTable(command);
         }
 
         public static DataTable GetDataTable(IDbCommand command)
@@ -73,17 +73,18 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003.DataAccess
 
         public static int ExecuteNonQuery(string comandoSql)
         {
-            // The opened connection is not disposed in this method.
             var command = DataBase.CreateCommand(comandoSql, DataBase.CreateOpenConnection());
 
-            return command.ExecuteNonQuery();
+            using (command.Connection)
+                return command.ExecuteNonQuery();
         }
 
         public static Object ExecuteScalar(string comandoSql)
         {
             var command = DataBase.CreateCommand(comandoSql, DataBase.CreateOpenConnection());
 
-            return command.ExecuteScalar();
+            using (command.Connection)
+                return command.ExecuteScalar();
         }
 
         public static int ExecuteNonQuery(string comandoSql, Dictionary<string, object> parametros)
@@ -104,7 +105,8 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003.DataAccess
                 }
             }
 
-            return command.ExecuteNonQuery();
+            using (connection)
+                return command.ExecuteNonQuery();
         }
 
         /// <summary>
@@ -156,7 +158,8 @@ namespace ManagerNFSe.Repositorio.Ixvinia2003.DataAccess
             }
 
             // True only if the procedure reports at least one affected row.
-            return command.ExecuteNonQuery() > 0;
+            using (command.Connection)
+                return command.ExecuteNonQuery() > 0;
         }
 
         public static Boolean ChecarExistenciaCampoTabela(String comandoSql)
