@@ -9,7 +9,8 @@ namespace ManagerNFSe.Tests
 {
     /// <summary>
     /// Drives the screens as a user would: clicks their buttons, and answers and records the dialogs
-    /// they open (message boxes and modal forms), which would otherwise wait for a person.
+    /// they open (message boxes and modal forms), which would otherwise wait for a person. A dialog
+    /// opened off the screens' thread is recorded with the prefix "fora da tela: ".
     /// </summary>
     public static class Tela
     {
@@ -40,7 +41,7 @@ namespace ManagerNFSe.Tests
             foreach (var form in Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList())
             {
                 var texto = form.GetType().GetField("msgbox_text", Membros);
-                Dialogos.Add(texto != null ? (string)texto.GetValue(form) : form.GetType().Name);
+                Dialogos.Add((form.InvokeRequired ? "fora da tela: " : "") + (texto != null ? (string)texto.GetValue(form) : form.GetType().Name));
                 form.DialogResult = Resposta;
             }
         }

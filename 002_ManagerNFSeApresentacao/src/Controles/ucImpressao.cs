@@ -51,16 +51,21 @@ namespace ManagerNFSe.Apresentacao.Controles
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The handler is detached and the timer stopped before the
-        /// pass, then reattached afterwards, so only one pass runs at a time even when it outlasts
-        /// the interval.
+        /// Runs on a thread-pool thread; the pass, which opens forms and dialogs, runs on the
+        /// thread of the program's first window, which owns the message loop. The handler is
+        /// detached and the timer stopped before the pass, then reattached afterwards, so only one
+        /// pass runs at a time even when it outlasts the interval.
         /// </summary>
         private void MonitorarImpressao(object sender, ElapsedEventArgs e)
         {
             Timer.Elapsed -= new ElapsedEventHandler(MonitorarImpressao); // Desabilita Timer
             Timer.Stop();
 
-            ChecaArquivosImpressao(this.Configuracao);
+            var principal = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            if (principal != null)
+                principal.Invoke(new MethodInvoker(() => ChecaArquivosImpressao(this.Configuracao)));
+            else
+                ChecaArquivosImpressao(this.Configuracao);
 
             if (Timer.Interval > 0)
             {
