@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
@@ -204,27 +205,30 @@ namespace ManagerNFSe.Tests
             Assert.Equal(0, Convert.ToInt32(Coluna("StatusNFe", 103)));
         }
 
+        /// <summary>
+        /// A lot that fails the schemas gets its error file and its errors shown, and the next lot
+        /// sent from the same screen holds only the notes then selected.
+        /// </summary>
         [Fact]
         public void LoteDeVariasNotasNomeadoPeloNumeroDoLote()
         {
             _config.ConfigSistema.PermitirEnvioMultiplasNotas = true;
+            CepInvalido("C000003");
             var tela = Abrir();
+            Selecionar(tela, 103, 104);
+            Tela.Clicar(tela, "btnEnviar");
+            Assert.True(File.Exists(Retorno(UltimoLote() + "_ERRO.xml")));
+            Assert.Contains("tsCep", Tela.Dialogos.Single());
+            Assert.Same(tela, Janela);
+
             Selecionar(tela, 101, 102);
             Tela.Clicar(tela, "btnEnviar");
 
             var lote = UltimoLote();
             Tela.Esperar(() => Janela is ucConsulta && File.Exists(Retorno(lote + "_RET.xml")));
-            Assert.True(File.Exists(Retorno(lote + "_ENV.Xml")));
+            Assert.Equal(2, Regex.Matches(File.ReadAllText(Retorno(lote + "_ENV.Xml")), "<tipos:InfRps ").Count);
             Assert.Equal(1, Convert.ToInt32(Coluna("StatusNFe", 101)));
             Assert.Equal(1, Convert.ToInt32(Coluna("StatusNFe", 102)));
-
-            // Its error file, when it fails the schemas, too.
-            CepInvalido("C000003");
-            tela = Abrir();
-            Selecionar(tela, 103, 104);
-            Tela.Clicar(tela, "btnEnviar");
-            Tela.Esperar(() => Janela is ucConsulta);
-            Assert.True(File.Exists(Retorno(UltimoLote() + "_ERRO.xml")));
             Assert.Empty(Directory.GetFiles(_config.DiretoriosAplicacao.DirRetorno, "10*"));
         }
 
@@ -235,7 +239,8 @@ namespace ManagerNFSe.Tests
             var tela = Abrir();
             Selecionar(tela, 102);
             Tela.Clicar(tela, "btnEnviar");
-            Tela.Esperar(() => Janela is ucConsulta);
+            Assert.Contains("tsCep", Tela.Dialogos.Single());
+            Assert.Same(tela, Janela);
 
             var erro = UtilGeradorArquivo.LerDadosArquivo(File.ReadAllText(Retorno(Coluna("SequenciaLoteNFe", 102) + "_ERRO.xml")));
             Assert.Contains("tsCep", erro.Mensagem);

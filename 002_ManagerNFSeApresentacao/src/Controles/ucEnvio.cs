@@ -258,7 +258,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                 }
 
                 // Multi-note mode sends every queued note as one lot, only after all of them were
-                // added.
+                // added, and then clears the queue for the next lot.
                 if (_processadorIxvinia2003.ConfigAplicacao.ConfigSistema.PermitirEnvioMultiplasNotas)
                 {
                     var msgNotas = EnviarNotas();
@@ -266,6 +266,8 @@ namespace ManagerNFSe.Apresentacao.Controles
                     {
                         msgNotasEnviar += string.Format("{0}{1}", msgNotas, Environment.NewLine);
                     }
+
+                    _processadorIxvinia2003.NotasDtoParaGeracao.Clear();
                 }
 
                 // Monitoring and the wait thread start only when no step produced a message. Any
@@ -514,11 +516,12 @@ namespace ManagerNFSe.Apresentacao.Controles
         /// <summary>
         /// Builds one lot from NotasDtoParaGeracao, clears that note's old files, and validates the
         /// lot. A valid lot is saved for sending; otherwise an error file holding the lot XML goes
-        /// to the return directory.
+        /// to the return directory. Returns empty only when the lot was saved for sending;
+        /// otherwise the reason (no certificate, the validation errors or the failure).
         /// </summary>
         private string EnviarNotas()
         {
-            var msgNotas = string.Empty;
+            var msgNotas = _processadorIxvinia2003.ConfigAplicacao.Certificado == null ? "Nenhum Certificado Digital configurado." : string.Empty;
 
             try
             {
@@ -542,6 +545,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                     }
                     else
                     {
+                        msgNotas = msgErro;
                         // A lot with more than one note is named by its lot number, and a single
                         // note by its note number. For example, in multi-note mode a lot of three
                         // notes uses NumeroLote.
@@ -571,6 +575,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                     _processadorIxvinia2003.Xml);
 
                 var arquivo = FabricaArquivoDto.NovoArquivoDto(numeroNota, mensagem);
+                msgNotas = ex.Message;
                 // If even the error file cannot be written, the details are shown to the user
                 // instead.
                 try
