@@ -294,6 +294,7 @@ namespace ManagerNFSe.Apresentacao.Controles
             }
             catch (Exception exception)
             {
+                PopupCarregando.ClosePopup();
                 MessageBox.Show(string.Format("Problemas com envio da NFSe: {0}", exception.Message), "ERRO",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
