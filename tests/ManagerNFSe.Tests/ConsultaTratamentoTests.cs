@@ -98,8 +98,13 @@ namespace ManagerNFSe.Tests
             var tela = new ucTratamento(Registry.ObterProcessador(_config));
             using (Tela.Mostrar(tela))
             {
+                // A second click while the run is treating the note leaves that run alone.
                 Tela.Clicar(tela, "btnTratarNotas");
+                var execucao = Tela.Campo<Thread>(tela, "ThreadTratamento");
+                Tela.Clicar(tela, "btnTratarNotas");
+                Assert.Same(execucao, Tela.Campo<Thread>(tela, "ThreadTratamento"));
                 Tela.Esperar(() => Tela.Dialogos.Contains("Nota(s) fiscai(s) tratadas com sucesso"));
+                Assert.Equal(new[] { "Nota(s) fiscai(s) tratadas com sucesso" }, Tela.Dialogos);
 
                 Assert.Equal(2, Convert.ToInt32(Campo("StatusNFe")));
                 Assert.Equal(nfse.NumeroNotaServico, Convert.ToInt32(Campo("CampoChaveNFe")));

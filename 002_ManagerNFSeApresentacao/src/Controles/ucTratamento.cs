@@ -177,13 +177,19 @@ namespace ManagerNFSe.Apresentacao.Controles
 
         private void btnTratarNotas_Click(object sender, EventArgs e)
         {
+            // A run still in progress is left to finish its notes; the click starts no other.
+            if (this.ThreadTratamento.IsAlive)
+            {
+                return;
+            }
+
             // The list is captured at click time, so checkbox changes made afterwards are not seen
             // by the run.
             var listaNotas = this.gridNotas.DataSource as List<EstruturaArquivoDto>;
             this.pgTratamento.Visible = true;
 
-            // Any earlier thread is aborted and replaced, which also cuts short a run in progress.
-            // Only a background thread that has never started is reused.
+            // Any earlier thread, which has ended by now, is replaced. Only a background thread that
+            // has never started is reused.
             switch (this.ThreadTratamento.ThreadState)
             {
                 case ThreadState.Background:
