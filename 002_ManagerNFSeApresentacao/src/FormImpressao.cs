@@ -315,7 +315,7 @@ namespace ManagerNFSe.Apresentacao
 			var aliquotaStr = aliquotaXml == null ? string.Empty : aliquotaXml.Value;
 
 			var valoresAliquota = aliquotaStr.Split('.');
-			if (valoresAliquota.Length > 2)
+			if (valoresAliquota.Length == 2 && valoresAliquota[1].Length > 2)
 			{
 				if (valoresAliquota[1].Length > 2)
 				{
@@ -326,13 +326,13 @@ namespace ManagerNFSe.Apresentacao
 					}
 					else
 					{
-						row.Aliquota = string.Format("{0:f2}", decimal.Parse(aliquotaStr.Replace(".", ",")) * 100);
+						row.Aliquota = string.Format("{0:f2}", decimal.Parse(aliquotaStr, new CultureInfo("en-US")) * 100);
 					}
 				}
 			}
 			else
 			{
-				// A rate with at most one dot is formatted like the other values, as N2.
+				// Any other rate (no dot, or at most two decimals) is formatted like the other values, as N2.
 				row.Aliquota = TratarCampo(nfseServico.Element(XName.Get("Aliquota", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroValor, "N2"); ;
 			}
 
@@ -430,7 +430,8 @@ namespace ManagerNFSe.Apresentacao
 			// is left empty. The same happens for the email below.
 			try
 			{
-				row.Telefone = TratarCampo(contato.Element(XName.Get("Telefone", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro, "D10", "## ####-####");
+				var telefone = contato.Element(XName.Get("Telefone", "http://www.ginfes.com.br/tipos_v03.xsd"));
+				row.Telefone = TratarCampo(telefone, TipoCampo.NumeroInteiro, "D10", telefone != null && telefone.Value.Length == 11 ? "## #####-####" : "## ####-####");
 			}
 			catch (Exception)
 			{
@@ -467,20 +468,20 @@ namespace ManagerNFSe.Apresentacao
 			}
 			//Identifica o elemento do tomador do documento selecionado.
 			XElement identificacao = tomador.Element(XName.Get("IdentificacaoTomador", "http://www.ginfes.com.br/tipos_v03.xsd"));
-			XElement cpfCnpj = identificacao.Element(XName.Get("CpfCnpj", "http://www.ginfes.com.br/tipos_v03.xsd"));
+			XElement cpfCnpj = identificacao?.Element(XName.Get("CpfCnpj", "http://www.ginfes.com.br/tipos_v03.xsd"));
 			XElement elementoEndereco = tomador.Element(XName.Get("Endereco", "http://www.ginfes.com.br/tipos_v03.xsd"));
 			XElement contato = tomador.Element(XName.Get("Contato", "http://www.ginfes.com.br/tipos_v03.xsd"));
 
 			dsDanfe.TomadorRow row = dsNota.Tomador.NewTomadorRow();
 
 			row.IdNotaFiscal = idNotaFiscal.ToString();
-			row.InscricaoMunicipal = TratarCampo(identificacao.Element(XName.Get("InscricaoMunicipal", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro);
+			row.InscricaoMunicipal = TratarCampo(identificacao?.Element(XName.Get("InscricaoMunicipal", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.NumeroInteiro);
 			row.RazaoSocial = TratarCampo(tomador.Element(XName.Get("RazaoSocial", "http://www.ginfes.com.br/tipos_v03.xsd")), TipoCampo.Texto);
 			// Without a Cnpj element the customer is taken as a person, and the 11-digit CPF mask
 			// is used.
-			if (cpfCnpj.Element(XName.Get("Cnpj", "http://www.ginfes.com.br/tipos_v03.xsd")) == null)
+			if (cpfCnpj?.Element(XName.Get("Cnpj", "http://www.ginfes.com.br/tipos_v03.xsd")) == null)
 			{
-				XElement cpf = cpfCnpj.Element(XName.Get("Cpf", "http://www.ginfes.com.br/tipos_v03.xsd"));
+				XElement cpf = cpfCnpj?.Element(XName.Get("Cpf", "http://www.ginfes.com.br/tipos_v03.xsd"));
 				row.CNPJ_CPF = TratarCampo(cpf, TipoCampo.NumeroInteiro, "D11", "###.###.###-##");
 			}
 			else

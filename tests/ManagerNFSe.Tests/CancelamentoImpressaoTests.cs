@@ -140,21 +140,28 @@ namespace ManagerNFSe.Tests
             Assert.Equal(new[] { "345", "ABC123", "11/12/2026", "10", "A", "1", "2", "Tributação fora do município" },
                 new[] { id.Numero, id.CodigoVerificacao, id.DataEmissao, id.NumeroRps, id.Serie, id.Tipo, id.IdNaturezaOperacao, id.NaturezaOperacao });
             var prestador = ds.Prestador.Single();
-            Assert.Equal(new[] { "Ixvinia Demo Serviços Ltda", "27.451.938/0001-84", "14.010-000", "Ribeirão Preto", "nfse@demonstracao.example" },
-                new[] { prestador.RazaoSocial, prestador.Cnpj, prestador.Cep, prestador.CodMunicipio, prestador.Email });
+            Assert.Equal(new[] { "Ixvinia Demo Serviços Ltda", "27.451.938/0001-84", "14.010-000", "Ribeirão Preto", "16 99123-4567", "nfse@demonstracao.example" },
+                new[] { prestador.RazaoSocial, prestador.Cnpj, prestador.Cep, prestador.CodMunicipio, prestador.Telefone, prestador.Email });
             var tomador = ds.Tomador.Single();
             Assert.Equal(new[] { "Maria da Silva", "123.456.789-09", "São Paulo", "11 99123-4567" },
                 new[] { tomador.RazaoSocial, tomador.CNPJ_CPF, tomador.CodMunicipio, tomador.Telefone });
             var servico = ds.Servico.Single();
             Assert.Equal(new[] { "1.07", "Ribeirão Preto" }, new[] { servico.ItemListaServico, servico.CodigoMunicipio });
             var valores = ds.Valores.Single();
-            Assert.Equal(new[] { "R$ " + 1234.5m.ToString("N2"), 61.73m.ToString("N2"), "0,00" }, new[] { valores.ValorServicos, valores.ValorIss, valores.ValorDeducoes });
+            Assert.Equal(new[] { "R$ " + 1234.5m.ToString("N2"), 61.73m.ToString("N2"), "0,00", 5m.ToString("F2") }, new[] { valores.ValorServicos, valores.ValorIss, valores.ValorDeducoes, valores.Aliquota });
             Assert.Equal(new[] { "Suporte técnico|", "Qt:2 Peça |80,00" }, ds.Itens.Select(x => x.Descriminacao + "|" + x.DescriminacaoValor));
+
+            // A customer without its identification block (a foreign one) is printed too.
+            File.WriteAllText(arquivo, NfseCompleta.Replace("<tipos:IdentificacaoTomador><tipos:CpfCnpj><tipos:Cpf>12345678909</tipos:Cpf></tipos:CpfCnpj></tipos:IdentificacaoTomador>", ""));
+            form = new FormImpressao(_config);
+            form.ProcessarNotas(new List<string> { arquivo });
+            ds = (dsDanfe)typeof(FormImpressao).GetProperty("dsNota", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            Assert.Equal("Maria da Silva", ds.Tomador.Single().RazaoSocial);
         }
 
         /// <summary>
-        /// An NFS-e as Ginfes issues it, with a provider, a customer (CPF, address in São Paulo) and a
-        /// two-line description.
+        /// An NFS-e as Ginfes issues it, with a provider (a mobile phone), a customer (CPF, address in
+        /// São Paulo) and a two-line description.
         /// </summary>
         private const string NfseCompleta =
             "<CompNfse xmlns=\"http://www.ginfes.com.br/servico_consultar_lote_rps_resposta_v03.xsd\"><tipos:Nfse xmlns:tipos=\"http://www.ginfes.com.br/tipos_v03.xsd\"><tipos:InfNfse Id=\"N345\">" +
@@ -164,7 +171,7 @@ namespace ManagerNFSe.Tests
             "<tipos:Servico><tipos:Valores><tipos:ValorServicos>1234.50</tipos:ValorServicos><tipos:IssRetido>2</tipos:IssRetido><tipos:ValorIss>61.73</tipos:ValorIss><tipos:Aliquota>0.0500</tipos:Aliquota></tipos:Valores>" +
             "<tipos:ItemListaServico>1.07</tipos:ItemListaServico><tipos:CodigoTributacaoMunicipio>620910000</tipos:CodigoTributacaoMunicipio><tipos:Discriminacao>Suporte técnico\nQt:2 Peça VlrItem80,00</tipos:Discriminacao><tipos:CodigoMunicipio>3543402</tipos:CodigoMunicipio></tipos:Servico>" +
             "<tipos:PrestadorServico><tipos:IdentificacaoPrestador><tipos:Cnpj>27451938000184</tipos:Cnpj><tipos:InscricaoMunicipal>123456</tipos:InscricaoMunicipal></tipos:IdentificacaoPrestador><tipos:RazaoSocial>Ixvinia Demo Serviços Ltda</tipos:RazaoSocial>" +
-            "<tipos:Endereco><tipos:Endereco>Rua General Osório</tipos:Endereco><tipos:Numero>500</tipos:Numero><tipos:Bairro>Centro</tipos:Bairro><tipos:CodigoMunicipio>3543402</tipos:CodigoMunicipio><tipos:Uf>SP</tipos:Uf><tipos:Cep>14010000</tipos:Cep></tipos:Endereco></tipos:PrestadorServico>" +
+            "<tipos:Endereco><tipos:Endereco>Rua General Osório</tipos:Endereco><tipos:Numero>500</tipos:Numero><tipos:Bairro>Centro</tipos:Bairro><tipos:CodigoMunicipio>3543402</tipos:CodigoMunicipio><tipos:Uf>SP</tipos:Uf><tipos:Cep>14010000</tipos:Cep></tipos:Endereco><tipos:Contato><tipos:Telefone>16991234567</tipos:Telefone></tipos:Contato></tipos:PrestadorServico>" +
             "<tipos:TomadorServico><tipos:IdentificacaoTomador><tipos:CpfCnpj><tipos:Cpf>12345678909</tipos:Cpf></tipos:CpfCnpj></tipos:IdentificacaoTomador><tipos:RazaoSocial>Maria da Silva</tipos:RazaoSocial>" +
             "<tipos:Endereco><tipos:Endereco>Avenida Paulista</tipos:Endereco><tipos:Numero>1578</tipos:Numero><tipos:Bairro>Bela Vista</tipos:Bairro><tipos:CodigoMunicipio>3550308</tipos:CodigoMunicipio><tipos:Uf>SP</tipos:Uf><tipos:Cep>01310200</tipos:Cep></tipos:Endereco>" +
             "<tipos:Contato><tipos:Telefone>11991234567</tipos:Telefone></tipos:Contato></tipos:TomadorServico>" +
