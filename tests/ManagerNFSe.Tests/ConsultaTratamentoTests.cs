@@ -159,6 +159,11 @@ namespace ManagerNFSe.Tests
                 Assert.Contains(Tela.Dialogos, x => x.EndsWith("Status: ProcessadoComErro"));
                 Assert.True(receber.Enabled);
 
+                // An RsNet company files the refusal in DirRetorno, not in DirValidacaoErro.
+                _config.ConfigSistema.Tipo = Sistema.TipoSistema.RsNet;
+                Tela.Clicar(tela, "btnConsultarLote");
+                Assert.Equal("FormRetornos", Tela.Dialogos.Last());
+                _config.ConfigSistema.Tipo = Sistema.TipoSistema.Ixvinia2003;
                 Tela.Clicar(tela, "btnConsultarLote");
                 Assert.Equal("FormRetornos", Tela.Dialogos.Last());
                 Assert.Contains("E10 RPS já informado.", new FormRetornos(enviado.Numero, _config).Retornos);

@@ -188,8 +188,10 @@ namespace ManagerNFSe.Apresentacao.Controles
                             }
                             else
                             {
+                                // An RsNet company files the refusal in the return directory, where
+                                // FormRetornos finds it under the queried note's number.
                                 var nota = this.ObterNotaComErro(dto.Numero);
-                                new FormRetornos(nota.Numero, this._configuracao).ShowDialog(this.ParentForm);
+                                new FormRetornos((nota ?? dto).Numero, this._configuracao).ShowDialog(this.ParentForm);
                             }
                         }
                         else
