@@ -171,14 +171,19 @@ namespace ManagerNFSe.Apresentacao
         }                
 
         private void navBarItem8_LinkClicked(object sender, DevExpress.XtraNavBar.NavBarLinkEventArgs e) {
-            if (!ConfiguracaoValida()) {
-                return;
-            }
+            try {
+                if (!ConfiguracaoValida()) {
+                    return;
+                }
             
-            var objVisualizador = new ucConsulta(Registry.ObterProcessador(Configuracao)) {
-                Dock = DockStyle.Fill
-            };
-            this.AdicionaJanela(objVisualizador);
+                var objVisualizador = new ucConsulta(Registry.ObterProcessador(Configuracao)) {
+                    Dock = DockStyle.Fill
+                };
+                this.AdicionaJanela(objVisualizador);
+            }
+            catch (Exception ex) {
+                MessageBox.Show(string.Format("Erro ao obter processador. {0}", ex.Message), "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void navTratarNF_LinkClicked(object sender, DevExpress.XtraNavBar.NavBarLinkEventArgs e) {

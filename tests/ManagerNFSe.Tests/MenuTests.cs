@@ -56,6 +56,9 @@ namespace ManagerNFSe.Tests
 
                 Assert.Contains(Tela.Dialogos, x => x.StartsWith("Erro ao carregar configurações"));
                 Assert.True(menu.Visible);
+
+                Tela.Campo<Control>(menu, "navBarControl1").Controls.OfType<Button>().Single(x => x.Text == "Consultar Situação").PerformClick();
+                Assert.StartsWith("Erro ao obter processador.", Tela.Dialogos.Last());
             }
         }
 
