@@ -168,7 +168,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                     string mensagem = _engineMonitor.CancelarNFse(notaPesquisaDto);
 
                     splash.ClosePopup();
-                    string strMsg = string.Format(mensagem);
+                    string strMsg = mensagem;
                     BringToFrontPrincipal();
                     MessageBox.Show(this, strMsg, "Informação", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }

@@ -74,7 +74,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                 return;
             }
 
-            MessageBox.Show(string.Format(mensagem), "Informação", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            MessageBox.Show(mensagem, "Informação", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
 
         private void OnMensagemValidacao(string mensagem)
