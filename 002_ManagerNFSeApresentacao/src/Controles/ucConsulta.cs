@@ -191,7 +191,10 @@ namespace ManagerNFSe.Apresentacao.Controles
                                 // An RsNet company files the refusal in the return directory, where
                                 // FormRetornos finds it under the queried note's number.
                                 var nota = this.ObterNotaComErro(dto.Numero);
-                                new FormRetornos((nota ?? dto).Numero, this._configuracao).ShowDialog(this.ParentForm);
+                                using (var formRetornos = new FormRetornos((nota ?? dto).Numero, this._configuracao))
+                                {
+                                    formRetornos.ShowDialog(this.ParentForm);
+                                }
                             }
                         }
                         else
@@ -392,7 +395,10 @@ namespace ManagerNFSe.Apresentacao.Controles
                     if (dto.Erro)
                     {
                         //Notas com erro
-                        new FormRetornos(dto.Numero, this._configuracao).ShowDialog(this);
+                        using (var formRetornos = new FormRetornos(dto.Numero, this._configuracao))
+                        {
+                            formRetornos.ShowDialog(this);
+                        }
                     }
                 }
             }
