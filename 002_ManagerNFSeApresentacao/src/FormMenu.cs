@@ -573,6 +573,9 @@ namespace ManagerNFSe.Apresentacao
                 MessageBox.Show(string.Format("Erro ao baixar IXVINIAUpdate: {0}", ex.Message));
                 return false;
             }
+            finally {
+                wClient.Dispose();
+            }
         }
 
         private void cliente_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e) {
@@ -593,8 +596,9 @@ namespace ManagerNFSe.Apresentacao
                 if (!System.IO.Directory.Exists(diretorioDestino))
                     System.IO.Directory.CreateDirectory(diretorioDestino);
 
-                ZipFile zip = new ZipFile(arquivoDestino);
-                zip.ExtractAll(diretorioDestino, ExtractExistingFileAction.OverwriteSilently);
+                using (ZipFile zip = new ZipFile(arquivoDestino)) {
+                    zip.ExtractAll(diretorioDestino, ExtractExistingFileAction.OverwriteSilently);
+                }
 
                 return true;
             }
