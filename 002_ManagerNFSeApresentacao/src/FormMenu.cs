@@ -620,7 +620,7 @@ namespace ManagerNFSe.Apresentacao
             parametro.Data = DataExecutavelAtual;
             parametro.Download = Path.GetTempPath();
             parametro.Origem = nomeAplicacao;                        
-            parametro.Update = false;
+            parametro.Update = atualizar_update;
             parametro.VersaoBase = VersaoAtual.Substring(0, VersaoAtual.LastIndexOf('.'));
 
             System.Diagnostics.Process.Start(ixviniaUpdate, parametro.GerarXml());
