@@ -120,6 +120,8 @@ namespace ManagerNFSe.Apresentacao
 
 		    try
 		    {
+		        // A document from an earlier call is released before it is replaced.
+		        ReportDocument?.Dispose();
 		        // A custom layout is used only when its path is set and the file exists; otherwise
 		        // the built-in crPrincipal report is used.
 		        if (!string.IsNullOrEmpty(ArquivoDanfe) && File.Exists(ArquivoDanfe))
@@ -274,7 +276,7 @@ namespace ManagerNFSe.Apresentacao
 			string arquivo = string.Format("{0}{1}", AppDomain.CurrentDomain.BaseDirectory, "listaAtividades.txt");
 			if (File.Exists(arquivo))
 			{
-				StreamReader sr = new StreamReader(arquivo, Encoding.GetEncoding("ISO-8859-1"));
+				using (StreamReader sr = new StreamReader(arquivo, Encoding.GetEncoding("ISO-8859-1")))
 				while (!sr.EndOfStream)
 				{
 					string[] codigos = sr.ReadLine().Split(char.Parse(@"\"));
@@ -731,7 +733,7 @@ namespace ManagerNFSe.Apresentacao
 				.Replace("&gt;", ">")
 				.Replace("&apos;", "'")
 				.Replace("&quot;", "\"")
-				.Replace("&#34;", "'");
+				.Replace("&#34;", "\"");
 		}
 
 		/// <summary>
@@ -768,6 +770,10 @@ namespace ManagerNFSe.Apresentacao
 			{
 				
 				var message = ex.Message;
+				if (OnErro != null)
+				{
+					OnErro(message);
+				}
 			}
 		}
 
@@ -916,6 +922,7 @@ namespace ManagerNFSe.Apresentacao
 
 		private void FormImpressao_FormClosing(object sender, FormClosingEventArgs e)
 		{
+			ReportDocument?.Dispose();
 		}
 
 		[DllImport("kernel32.dll")]
