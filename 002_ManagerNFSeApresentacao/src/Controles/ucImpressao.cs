@@ -104,8 +104,9 @@ namespace ManagerNFSe.Apresentacao.Controles
                         var nota = LerArquivoXml(arquivo.FullName);
                         pdfs.Add(nota);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {                        
+                        formImpressao_OnErro(string.Format("Erro ao carregar os arquivos(notas) para impressão: {0}{1}StackTrace:{2}", ex.Message, Environment.NewLine, ex.StackTrace));
                     }
                 }
                 if (config.ConfigImpressao.ImpressaoLocal) // local
