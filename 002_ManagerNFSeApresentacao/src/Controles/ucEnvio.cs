@@ -656,8 +656,8 @@ namespace ManagerNFSe.Apresentacao.Controles
                             //ignored
                         }
 
-                        // This is caught by the outer catch of this method, which only logs it, so
-                        // a failed delete never reaches the caller.
+                        // The outer catch of this method passes this on to the caller, so the note
+                        // is not sent beside the files that could not be deleted.
                         throw new ApplicationException(
                             string.Format(
                                 "Erro ao deletar arquivos temporários de envio. Tente enviar a nota novamente ou exclua os arquivos.{0}",
@@ -667,6 +667,9 @@ namespace ManagerNFSe.Apresentacao.Controles
             }
             catch (Exception ex)
             {
+                if (ex is ApplicationException)
+                    throw;
+
                 var msg = string.Format("Ocorreram problemas ao deletar arquivos da nota. Erro ao buscar os arquivos: {0}{1}StackTrace:{2}", ex.Message,
                         Environment.NewLine, ex.StackTrace);
 
