@@ -28,6 +28,7 @@ namespace ManagerNFSe.Apresentacao.Controles
 
         GravacaoLog GravadorLog { get; set; }
         private Thread ThreadEsperaEnvio { get; set; }
+        private int _tickEmAndamento;
 
         public delegate void Envio();
         public event Envio OnEnvioCompleted;
@@ -379,6 +380,10 @@ namespace ManagerNFSe.Apresentacao.Controles
 
             var diretorioTemp = new DirectoryInfo(_processadorIxvinia2003.ConfigAplicacao.DiretoriosAplicacao.DirTemp);
 
+            // A tick that finds the previous one still at work returns, so no file is handled twice.
+            if (Interlocked.Exchange(ref _tickEmAndamento, 1) == 1)
+                return;
+
             try
             {
                 var arquivos = diretorioTemp.GetFiles("*.xml");
@@ -442,6 +447,10 @@ namespace ManagerNFSe.Apresentacao.Controles
             catch
             {
                 // ignored
+            }
+            finally
+            {
+                _tickEmAndamento = 0;
             }
         }
 
