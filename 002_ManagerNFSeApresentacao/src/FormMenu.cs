@@ -171,14 +171,19 @@ namespace ManagerNFSe.Apresentacao
         }                
 
         private void navBarItem8_LinkClicked(object sender, DevExpress.XtraNavBar.NavBarLinkEventArgs e) {
-            if (!ConfiguracaoValida()) {
-                return;
-            }
+            try {
+                if (!ConfiguracaoValida()) {
+                    return;
+                }
             
-            var objVisualizador = new ucConsulta(Registry.ObterProcessador(Configuracao)) {
-                Dock = DockStyle.Fill
-            };
-            this.AdicionaJanela(objVisualizador);
+                var objVisualizador = new ucConsulta(Registry.ObterProcessador(Configuracao)) {
+                    Dock = DockStyle.Fill
+                };
+                this.AdicionaJanela(objVisualizador);
+            }
+            catch (Exception ex) {
+                MessageBox.Show(string.Format("Erro ao obter processador. {0}", ex.Message), "Erro", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void navTratarNF_LinkClicked(object sender, DevExpress.XtraNavBar.NavBarLinkEventArgs e) {
@@ -568,6 +573,9 @@ namespace ManagerNFSe.Apresentacao
                 MessageBox.Show(string.Format("Erro ao baixar IXVINIAUpdate: {0}", ex.Message));
                 return false;
             }
+            finally {
+                wClient.Dispose();
+            }
         }
 
         private void cliente_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e) {
@@ -588,8 +596,9 @@ namespace ManagerNFSe.Apresentacao
                 if (!System.IO.Directory.Exists(diretorioDestino))
                     System.IO.Directory.CreateDirectory(diretorioDestino);
 
-                ZipFile zip = new ZipFile(arquivoDestino);
-                zip.ExtractAll(diretorioDestino, ExtractExistingFileAction.OverwriteSilently);
+                using (ZipFile zip = new ZipFile(arquivoDestino)) {
+                    zip.ExtractAll(diretorioDestino, ExtractExistingFileAction.OverwriteSilently);
+                }
 
                 return true;
             }
@@ -611,7 +620,7 @@ namespace ManagerNFSe.Apresentacao
             parametro.Data = DataExecutavelAtual;
             parametro.Download = Path.GetTempPath();
             parametro.Origem = nomeAplicacao;                        
-            parametro.Update = false;
+            parametro.Update = atualizar_update;
             parametro.VersaoBase = VersaoAtual.Substring(0, VersaoAtual.LastIndexOf('.'));
 
             System.Diagnostics.Process.Start(ixviniaUpdate, parametro.GerarXml());

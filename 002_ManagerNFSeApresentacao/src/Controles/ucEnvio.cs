@@ -28,6 +28,7 @@ namespace ManagerNFSe.Apresentacao.Controles
 
         GravacaoLog GravadorLog { get; set; }
         private Thread ThreadEsperaEnvio { get; set; }
+        private int _tickEmAndamento;
 
         public delegate void Envio();
         public event Envio OnEnvioCompleted;
@@ -258,7 +259,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                 }
 
                 // Multi-note mode sends every queued note as one lot, only after all of them were
-                // added.
+                // added, and then clears the queue for the next lot.
                 if (_processadorIxvinia2003.ConfigAplicacao.ConfigSistema.PermitirEnvioMultiplasNotas)
                 {
                     var msgNotas = EnviarNotas();
@@ -266,6 +267,8 @@ namespace ManagerNFSe.Apresentacao.Controles
                     {
                         msgNotasEnviar += string.Format("{0}{1}", msgNotas, Environment.NewLine);
                     }
+
+                    _processadorIxvinia2003.NotasDtoParaGeracao.Clear();
                 }
 
                 // Monitoring and the wait thread start only when no step produced a message. Any
@@ -292,6 +295,7 @@ namespace ManagerNFSe.Apresentacao.Controles
             }
             catch (Exception exception)
             {
+                PopupCarregando.ClosePopup();
                 MessageBox.Show(string.Format("Problemas com envio da NFSe: {0}", exception.Message), "ERRO",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -376,6 +380,10 @@ namespace ManagerNFSe.Apresentacao.Controles
 
             var diretorioTemp = new DirectoryInfo(_processadorIxvinia2003.ConfigAplicacao.DiretoriosAplicacao.DirTemp);
 
+            // A tick that finds the previous one still at work returns, so no file is handled twice.
+            if (Interlocked.Exchange(ref _tickEmAndamento, 1) == 1)
+                return;
+
             try
             {
                 var arquivos = diretorioTemp.GetFiles("*.xml");
@@ -439,6 +447,10 @@ namespace ManagerNFSe.Apresentacao.Controles
             catch
             {
                 // ignored
+            }
+            finally
+            {
+                _tickEmAndamento = 0;
             }
         }
 
@@ -514,11 +526,12 @@ namespace ManagerNFSe.Apresentacao.Controles
         /// <summary>
         /// Builds one lot from NotasDtoParaGeracao, clears that note's old files, and validates the
         /// lot. A valid lot is saved for sending; otherwise an error file holding the lot XML goes
-        /// to the return directory.
+        /// to the return directory. Returns empty only when the lot was saved for sending;
+        /// otherwise the reason (no certificate, the validation errors or the failure).
         /// </summary>
         private string EnviarNotas()
         {
-            var msgNotas = string.Empty;
+            var msgNotas = _processadorIxvinia2003.ConfigAplicacao.Certificado == null ? "Nenhum Certificado Digital configurado." : string.Empty;
 
             try
             {
@@ -542,6 +555,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                     }
                     else
                     {
+                        msgNotas = msgErro;
                         // A lot with more than one note is named by its lot number, and a single
                         // note by its note number. For example, in multi-note mode a lot of three
                         // notes uses NumeroLote.
@@ -571,6 +585,7 @@ namespace ManagerNFSe.Apresentacao.Controles
                     _processadorIxvinia2003.Xml);
 
                 var arquivo = FabricaArquivoDto.NovoArquivoDto(numeroNota, mensagem);
+                msgNotas = ex.Message;
                 // If even the error file cannot be written, the details are shown to the user
                 // instead.
                 try
@@ -650,8 +665,8 @@ namespace ManagerNFSe.Apresentacao.Controles
                             //ignored
                         }
 
-                        // This is caught by the outer catch of this method, which only logs it, so
-                        // a failed delete never reaches the caller.
+                        // The outer catch of this method passes this on to the caller, so the note
+                        // is not sent beside the files that could not be deleted.
                         throw new ApplicationException(
                             string.Format(
                                 "Erro ao deletar arquivos temporários de envio. Tente enviar a nota novamente ou exclua os arquivos.{0}",
@@ -661,6 +676,9 @@ namespace ManagerNFSe.Apresentacao.Controles
             }
             catch (Exception ex)
             {
+                if (ex is ApplicationException)
+                    throw;
+
                 var msg = string.Format("Ocorreram problemas ao deletar arquivos da nota. Erro ao buscar os arquivos: {0}{1}StackTrace:{2}", ex.Message,
                         Environment.NewLine, ex.StackTrace);
 

@@ -51,16 +51,21 @@ namespace ManagerNFSe.Apresentacao.Controles
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The handler is detached and the timer stopped before the
-        /// pass, then reattached afterwards, so only one pass runs at a time even when it outlasts
-        /// the interval.
+        /// Runs on a thread-pool thread; the pass, which opens forms and dialogs, runs on the
+        /// thread of the program's first window, which owns the message loop. The handler is
+        /// detached and the timer stopped before the pass, then reattached afterwards, so only one
+        /// pass runs at a time even when it outlasts the interval.
         /// </summary>
         private void MonitorarImpressao(object sender, ElapsedEventArgs e)
         {
             Timer.Elapsed -= new ElapsedEventHandler(MonitorarImpressao); // Desabilita Timer
             Timer.Stop();
 
-            ChecaArquivosImpressao(this.Configuracao);
+            var principal = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            if (principal != null)
+                principal.Invoke(new MethodInvoker(() => ChecaArquivosImpressao(this.Configuracao)));
+            else
+                ChecaArquivosImpressao(this.Configuracao);
 
             if (Timer.Interval > 0)
             {
@@ -99,8 +104,9 @@ namespace ManagerNFSe.Apresentacao.Controles
                         var nota = LerArquivoXml(arquivo.FullName);
                         pdfs.Add(nota);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {                        
+                        formImpressao_OnErro(string.Format("Erro ao carregar os arquivos(notas) para impressão: {0}{1}StackTrace:{2}", ex.Message, Environment.NewLine, ex.StackTrace));
                     }
                 }
                 if (config.ConfigImpressao.ImpressaoLocal) // local
@@ -111,13 +117,8 @@ namespace ManagerNFSe.Apresentacao.Controles
                 else // pelo site da NFS-e do município
                     ImprimirNoSite(pdfs);
 
-                // Deletes every file that parsed, whichever path ran. Files that failed to parse
-                // stay in the folder and are retried on every pass. The print methods already
-                // delete too, and DeletarArquivo ignores missing files.
-                foreach (var pdf in pdfs)
-                {
-                    DeletarArquivo(pdf.NomeArquivo);
-                }
+                // The print methods delete only the files they printed, so a file whose printing
+                // failed stays in the folder and is printed on a later pass.
 
             }
             catch (Exception ex)
