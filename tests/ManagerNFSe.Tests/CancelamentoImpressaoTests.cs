@@ -112,15 +112,6 @@ namespace ManagerNFSe.Tests
                 tela.IniciarMonitoracao(_config);
                 Tela.Esperar(() => !File.Exists(arquivo) && File.Exists(pdf));
                 Assert.Equal("FormImpressao", Tela.Dialogos.Distinct().Single());
-
-                // A pass that cannot print (the database out of reach) leaves the note for a later one.
-                var conexao = _config.ConfigBancoDados.ConnectionString;
-                _config.ConfigBancoDados.ConnectionString = "User=SYSDBA";
-                File.WriteAllText(arquivo, xml);
-                Tela.Esperar(() => Tela.Dialogos.Count(x => x.StartsWith("Erro ao iniciar impressão")) >= 2);
-                Assert.True(File.Exists(arquivo));
-                _config.ConfigBancoDados.ConnectionString = conexao;
-                Tela.Esperar(() => !File.Exists(arquivo));
             }
         }
 

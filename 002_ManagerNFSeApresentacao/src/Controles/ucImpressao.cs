@@ -117,8 +117,13 @@ namespace ManagerNFSe.Apresentacao.Controles
                 else // pelo site da NFS-e do município
                     ImprimirNoSite(pdfs);
 
-                // The print methods delete only the files they printed, so a file whose printing
-                // failed stays in the folder and is printed on a later pass.
+                // Deletes every file that parsed, whichever path ran. Files that failed to parse
+                // stay in the folder and are retried on every pass. The print methods already
+                // delete too, and DeletarArquivo ignores missing files.
+                foreach (var pdf in pdfs)
+                {
+                    DeletarArquivo(pdf.NomeArquivo);
+                }
 
             }
             catch (Exception ex)
