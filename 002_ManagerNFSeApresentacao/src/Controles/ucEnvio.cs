@@ -531,7 +531,7 @@ namespace ManagerNFSe.Apresentacao.Controles
         /// </summary>
         private string EnviarNotas()
         {
-            var msgNotas = _processadorIxvinia2003.ConfigAplicacao.Certificado == null ? "Nenhum Certificado Digital configurado." : string.Empty;
+            var msgNotas = string.Empty;
 
             try
             {
@@ -571,6 +571,10 @@ namespace ManagerNFSe.Apresentacao.Controles
                         UtilGeradorArquivo.SalvarArquivo(
                             _processadorIxvinia2003.ConfigAplicacao.DiretoriosAplicacao.DirRetorno, arquivo);
                     }
+                }
+                else
+                {
+                    msgNotas = "Nenhum Certificado Digital configurado.";
                 }
             }
             catch (Exception ex)
